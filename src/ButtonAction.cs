@@ -1,0 +1,7 @@
+public enum ButtonAction
+{
+    ToggleChat,
+    AskAdvice,
+    PopupButtonLeft,
+    PopupButtonRight
+}

@@ -1,0 +1,8 @@
+public enum EscapeRoomState
+{
+    PLAYING,
+    PAUSED,
+    COMPLETED,
+    FAILED,
+    CLEARED
+}

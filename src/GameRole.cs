@@ -1,0 +1,6 @@
+public enum GameRole
+{
+    CONTROLLER,
+    MAIN_SCREEN,
+    CLIENT
+}

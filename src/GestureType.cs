@@ -1,0 +1,7 @@
+public enum GestureType
+{
+    TAP, DRAG,
+    SWIPE, HOLD,
+    SHAKE, PINCH,
+    TOUCH
+}

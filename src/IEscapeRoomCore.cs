@@ -1,0 +1,8 @@
+public interface IEscapeRoomCore
+{
+    void OnEscapeRoomStart();
+    void OnEscapeRoomReset();
+    void OnEscapeRoomPause();
+    void OnEscapeRoomCompleted();
+    void OnEscapeRoomFailed();
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public interface IGestureListener
+{
+    void OnGestureResult(
+        InteractionHotspot hotspot,
+        GestureResult activeResult
+    );
+
+    void OnGestureRevoked(
+        InteractionHotspot hotspot,
+        GestureResult revokedResult
+    );
+
+    void OnGestureCanceled(
+        InteractionHotspot hotspot,
+        GestureResult canceledResult
+    );
+
+    void OnGestureFinished(
+        InteractionHotspot hotspot,
+        GestureResult finishedResult
+    );
+}

@@ -1,0 +1,6 @@
+public interface IInputListener
+{
+    void OnInputStart(InteractionHotspot hotspot, InputResult result);
+    void OnInputUpdate(InteractionHotspot hotspot, InputResult result);
+    void OnInputEnd(InteractionHotspot hotspot, InputResult result);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum InputType
+{
+    ENTER, SPACE, ESC, F1, PAUSE, SCROLL
+}

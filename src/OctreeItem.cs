@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface OctreeItem
+{
+    Vector3 GetPosition();
+    float GetSize();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+
+[Serializable]
+class ProgressBar
+{
+	public float min;
+	public float max;
+}
