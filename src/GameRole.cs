@@ -2,5 +2,6 @@ public enum GameRole
 {
     CONTROLLER,
     MAIN_SCREEN,
-    CLIENT
+    CLIENT,
+    SERVER
 }

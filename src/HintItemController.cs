@@ -16,6 +16,7 @@ public class HintItemController : MonoBehaviour {
     // metodo invocado al seleccionar un hint
     public void OnHintClicked()
     {
+        hintClicked.Invoke(labelText.text);
     }
 
 }

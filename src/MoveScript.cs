@@ -81,7 +81,7 @@ public class MoveScript : MonoBehaviour
     }
 
 
-    public void SetRecommendedIBouncy()
+    public void SetRecommendedInBouncy()
     {
         position.SetInBouncyStrong();
         rotation.SetInModerate();

@@ -8,5 +8,6 @@ public class PreBakedHint : MonoBehaviour
 
     public void SetHint(string value)
     {
+        hintText.text = value;
     }
 }

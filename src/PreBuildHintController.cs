@@ -26,6 +26,12 @@ public class PreBuildHintController : MonoBehaviour
         {
             var categoryObj = Instantiate(hintCategoryPrefab, dropdownContent.transform);
             categoryObj.GetComponent<HintCategoryController>().SetText(hintCategory.categoryName);
+            foreach (var hint in hintCategory.hints)
+            {
+                var item = Instantiate(hintItemPrefab, categoryObj.transform).GetComponent<HintItemController>();
+                item.SetLabel(hint);
+                item.hintClicked.AddListener(text => HintManager.Instance.SetHint(text));
+            }
         }
 
     }

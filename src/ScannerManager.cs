@@ -1,14 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum ButtonAction
-{
-	ToggleChat,
-	AskAdvice,
-	PopupButtonLeft,
-	PopupButtonRight
-}
-
 public class ScannerManager : SingletonBehaviour<ScannerManager> 
 {
 	[Header("Chat Screen")]

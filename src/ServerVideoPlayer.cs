@@ -65,7 +65,7 @@ public class ServerVideoPlayer
     {
         Debug.Log("RegisterHandler ControllerVideoPlayer network messages");
         NetworkServer.RegisterHandler(
-            (short)UNetMsgID.VIDEO_PLAYER_STATE,
+            CustomMsgTypes.VideoPlayerState,
             HandleVideoPlayerStateMessage
         );
     }
@@ -84,7 +84,7 @@ public class ServerVideoPlayer
                 * 0.001f * 0.5f;
 
             NetworkServer.SendToAll(
-                (short)UNetMsgID.VIDEO_PLAYER_STATE,
+                CustomMsgTypes.VideoPlayerState,
                 data
             );
             if (debugText != null)

@@ -103,7 +103,7 @@ public class TimeManager : SingletonBehaviour<TimeManager>, IEscapeRoomCore
         CustomNetworkManager networkManager = CustomNetworkManager.Instance;
         if (networkManager.client != null)
         {
-            networkManager.client.RegisterHandler(MessageConstants.msgEscapeTimerUpdate, OnEscapeTimerUpdateMessage);
+            networkManager.client.RegisterHandler(CustomMsgTypes.EscapeTimerUpdate, OnEscapeTimerUpdateMessage);
         }
     }
 
@@ -131,12 +131,12 @@ public class TimeManager : SingletonBehaviour<TimeManager>, IEscapeRoomCore
 
     void SendEscapeTimerUpdateMessageToPlayer(int connectionId)
     {
-        NetworkServer.SendToClient(connectionId, MessageConstants.msgEscapeTimerUpdate, GetEscapeTimerUpdateMessage());
+        NetworkServer.SendToClient(connectionId, CustomMsgTypes.EscapeTimerUpdate, GetEscapeTimerUpdateMessage());
     }
 
 	void SendEscapeTimerUpdateMessageToAll()
 	{
-		NetworkServer.SendToAll(MessageConstants.msgEscapeTimerUpdate, GetEscapeTimerUpdateMessage());
+		NetworkServer.SendToAll(CustomMsgTypes.EscapeTimerUpdate, GetEscapeTimerUpdateMessage());
 	}
 
 	void UpdateClients()

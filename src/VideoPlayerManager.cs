@@ -4,17 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using UnityEngine.Networking;
 
-public enum VideoEvent : byte
-{
-    PLAYING,
-    PAUSED,
-    TRUE_START,
-    TRIGGER_START,
-    TRIGGER_END,
-    TRUE_END
-}
-
-
 public class ClientVideoPlayer : MonoBehaviour
 {
     [Header("References")]
@@ -109,7 +98,7 @@ public class ClientVideoPlayer : MonoBehaviour
     void RegisterClientMessages()
     {
         Debug.Log("RegisterHandler ClientVideoPlayer network messages");
-        CustomNetworkManager.Instance.client.RegisterHandler(MessageConstants.msgVideoPlayerState, HandleVideoPlayerStateMessage);
+        CustomNetworkManager.Instance.client.RegisterHandler(CustomMsgTypes.VideoPlayerState, HandleVideoPlayerStateMessage);
     }
 
     void HandleVideoPlayerStateMessage(NetworkMessage msg)
@@ -359,7 +348,7 @@ public class ClientVideoPlayer : MonoBehaviour
             {
                 debugText.text = "Notified server of: " + msg.ToString();
             }
-            client.Send(MessageConstants.msgVideoPlayerState, msg);
+            client.Send(CustomMsgTypes.VideoPlayerState, msg);
         }
     }
 }

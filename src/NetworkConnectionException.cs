@@ -1,0 +1,5 @@
+using System;
+
+public class NetworkConnectionException : Exception {
+	public NetworkConnectionException(string message) : base(message) {}
+}

@@ -1,0 +1,30 @@
+// Stand-in for Unity's UnityEngine.UI graphics (Graphic, Text, Image, RawImage); the engine is not available here.
+// Nothing is drawn: each keeps the values that a screen would show.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        Color m_Color = Color.white;
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+    }
+
+    public class Text : Graphic
+    {
+        string m_Text = string.Empty;
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+    }
+
+    public class Image : Graphic
+    {
+        float m_FillAmount = 1f;
+        public Sprite sprite { get; set; }
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+}
