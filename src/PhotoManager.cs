@@ -357,7 +357,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
     }
     
     // from https://developer.android.com/reference/android/hardware/Camera.Parameters#setPreviewFormat(int)
-    private class YUVNV12ColorConverter : YUVColorConverter {
+    private class YUVNV21ColorConverter : YUVColorConverter {
         public override Color GetColorForPixel(int i, int j, int width, int height, ref byte[] rawImageData) {
             var frameSize = height * width;
             var y = rawImageData[i + j * width]; // & 0xff
@@ -368,7 +368,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
     }
 
     // from https://developer.android.com/reference/android/hardware/Camera.Parameters#setPreviewFormat(int)
-    private class YUVNV21ColorConverter : YUVColorConverter {
+    private class YUVNV12ColorConverter : YUVColorConverter {
         public override Color GetColorForPixel(int i, int j, int width, int height, ref byte[] rawImageData) {
             var frameSize = height * width;
             var y = rawImageData[i + j * width]; // & 0xff
@@ -391,7 +391,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
             case EasyAR.Image.PixelFormat.NV12:
                 return new YUVNV12ColorConverter();
             case EasyAR.Image.PixelFormat.NV21:
-                return new YUVNV12ColorConverter();
+                return new YUVNV21ColorConverter();
             default:
                 Debug.LogWarning("Could not find a color converter, falling back to BGR888");
                 return new BGR888ColorConverter();

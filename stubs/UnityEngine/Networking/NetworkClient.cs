@@ -56,7 +56,7 @@ namespace UnityEngine.Networking
         internal static NetworkClient ConnectLocalServer(NetworkManager manager)
         {
             var client = new NetworkClient { manager = manager };
-            var conn = client.connection = new NetworkConnection(0, "localServer") { isConnected = true };
+            var conn = client.connection = new NetworkConnection(0, "localServer") { isConnected = true, immediate = true };
             var onServer = NetworkServer.AddLocalClient(client);
             conn.local = (msgType, payload) => NetworkServer.Dispatch(onServer, msgType, payload);
             NetworkConnection.Post(() => { if (client.connection == conn) client.Connected(conn); });

@@ -22,6 +22,7 @@ namespace UnityEngine.Networking
         TcpClient tcp;
         NetworkStream stream;
         internal Action<short, byte[]> local; // in-process delivery to the other side
+        internal bool immediate; // the host's client to its server: handled at once, as UNET's local connection does
         internal volatile int rtt;
 
         static NetworkConnection() { Host.Resetting += () => epoch++; }
@@ -58,7 +59,8 @@ namespace UnityEngine.Networking
             if (local != null)
             {
                 if (!isConnected) return false;
-                Post(() => local(msgType, payload));
+                if (immediate) local(msgType, payload);
+                else Post(() => local(msgType, payload));
                 return true;
             }
             var s = stream;
