@@ -146,6 +146,7 @@ public static partial class Scenes
         for (int i = 0; i < triggers.Length; i++)
             music.playlist.Add(new ServerMusicPlayer.PlaylistItem { music = Clip("music-" + (i + 1), 60f), loop = true, timeTrigger = triggers[i] });
 
+        Root("ControlledAudioSourceOutputDevice").AddComponent<ControlledAudioSourceOutputDevice>(); // the room's speakers
         var cameraMode = Root("ServerCameraMode").AddComponent<ServerCameraMode>();
         Popper(Child(cameraMode.transform, "DockedView"));
         var photos = Photos();

@@ -127,7 +127,6 @@ public class MediaTests
             phone.Send("ClientVideoPlayer SetTime 18");
             Thread.Sleep(1500);
             Assert.Contains("endedOnce=True", server.Command("show ServerVideoPlayer", "ServerVideoPlayer"));
-            phone.Send("ClientVideoPlayer OnHide");
         }
     }
 
@@ -222,17 +221,11 @@ public class MediaTests
     }
 
     // ---- job 10: audio devices
-    // The room PC's outputs on the server, where its music and video audio play.
-    static void ServerWithOutputs(int n)
-    {
-        Build("server", n);
-        new GameObject("RoomSpeakers").AddComponent<ControlledAudioSourceOutputDevice>();
-    }
 
     [Fact]
     public void TheMainScreensOutputsFillTheDropdownAndFollowTheServersSelection()
     {
-        ServerWithOutputs(6);
+        Build("server", 6);
         using (var screen = Start("main_screen", 6))
         {
             Until(() => screen.Output.Contains("Registering Time Manager"), 20);
@@ -252,9 +245,10 @@ public class MediaTests
     [Fact]
     public void ReselectingTheCurrentDeviceSendsNothing()
     {
-        ServerWithOutputs(7);
+        Build("server", 7);
         var got = new List<AudioDeviceSelectedMessage>();
         Listen(7, AudioDeviceSelectedMessage.MESSAGE_ID, got);
+        got.Clear(); // the speakers' registration may have sent the first selection
         var devices = AudioDeviceManager.Get();
         devices.SetAudioDevice(1);
         Run(0.2f);

@@ -34,7 +34,7 @@ public class PhotoAndScannerTests
 
     // Job 12: the phone docks by NFC, the server sees it and sends take-photo; the phone counts down
     // with beeps and torch, captures the camera's pattern and uploads it; the server plays its shutter
-    // and saves the JPEG; a reset clears the dock.
+    // and saves the JPEG; the phone leaves the dock; a reset clears the dock.
     [Fact]
     public void PhotoBoothDocksTakesAndSavesThePhoto()
     {
@@ -69,6 +69,8 @@ public class PhotoAndScannerTests
                 countdown.Where(s => s.Contains("beep")).Select(s => s.Split('-')[1]));
             Assert.Equal("torch off", countdown.Last());
 
+            client.Send("PhotoManager OnNfcLost");
+            Until(() => server.Command("show PhotoManager", "PhotoManager").Contains("\"" + guid + "\": False"));
             server.Send("EscapeRoomManager SendResetEscapeRoomMessage");
             Until(() => server.Command("show PhotoManager", "PhotoManager").Contains("deviceInPhotoDock={}"));
         }

@@ -21,6 +21,7 @@ namespace UnityEngine
         public bool loop;
         public float pitch = 1f;
         float volumeValue = 1f, position;
+        AudioClip positionClip; // the clip that position belongs to
 
         public bool isPlaying { get; private set; }
 
@@ -34,14 +35,17 @@ namespace UnityEngine
         public float time
         {
             get { return position; }
-            set { position = Math.Max(0f, clip == null ? value : Math.Min(value, clip.length)); }
+            set { position = Math.Max(0f, clip == null ? value : Math.Min(value, clip.length)); positionClip = clip; }
         }
 
-        // Plays from the current position (0 after Stop or an end).
+        // Plays from the current position (0 after Stop or an end); as in Unity, a playing source
+        // restarts and a newly assigned clip starts at 0.
         public void Play()
         {
             if (clip == null)
                 return;
+            if (isPlaying || clip != positionClip) position = 0f;
+            positionClip = clip;
             isPlaying = true;
             Debug.Log("AudioSource " + gameObject.name + ": playing " + clip.name);
         }
