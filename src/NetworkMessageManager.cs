@@ -30,12 +30,12 @@ public class NetworkMessageManager : SingletonBehaviour<NetworkMessageManager> {
 	protected override void OnInitialize() {
 		NetworkServer.RegisterHandler(AudioDeviceSelectedMessage.MESSAGE_ID, OnAudioDeviceSelectedMessage);
 		NetworkServer.RegisterHandler(EscapeRoomStateMessage.MESSAGE_ID, OnEscapeRoomStateMessage);
-		// The host's own client gets the server's own broadcasts back: those were handled already.
 		CustomNetworkManager.Instance.OnClientConnection.AddListener(connectionId => {
-			if (NetworkServer.active) return;
 			NetworkClient client = CustomNetworkManager.Instance.client;
-			client.RegisterHandler(AudioDeviceSelectedMessage.MESSAGE_ID, OnAudioDeviceSelectedMessage);
-			client.RegisterHandler(EscapeRoomStateMessage.MESSAGE_ID, OnEscapeRoomStateMessage);
+			// The host's own client gets the server's own broadcasts back: those were handled already.
+			NetworkMessageDelegate handled = netMsg => {};
+			client.RegisterHandler(AudioDeviceSelectedMessage.MESSAGE_ID, NetworkServer.active ? handled : OnAudioDeviceSelectedMessage);
+			client.RegisterHandler(EscapeRoomStateMessage.MESSAGE_ID, NetworkServer.active ? handled : OnEscapeRoomStateMessage);
 		});
 	}
 
