@@ -25,7 +25,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
-        static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
+        static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>(), postedLate = new ConcurrentQueue<Action>();
         static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<InvokeJob> invokes = new List<InvokeJob>();
@@ -36,6 +36,9 @@ namespace UnityEngine
         class InvokeJob { public MonoBehaviour target; public string method; public double time; }
 
         public static void Post(Action work) { posted.Enqueue(work); }
+
+        // Work for later in this frame, after the scripts' Update, where UNET's update hands its local client's messages on.
+        internal static void PostLate(Action work) { postedLate.Enqueue(work); }
 
         public static void PressKeys(params KeyCode[] pressed) { lock (nextKeys) nextKeys.UnionWith(pressed); }
 
@@ -64,6 +67,7 @@ namespace UnityEngine
             foreach (var co in coroutines.ToArray())
                 if (!co.done && co.frame != Time.frameCount && (co.waitFor == null || co.waitFor.done) && Time.now + Epsilon >= co.resumeAt)
                     Step(co);
+            for (int n = postedLate.Count; n > 0 && postedLate.TryDequeue(out var late); n--) Run(late);
             Each("LateUpdate");
             for (int round = 0; round < 10; round++)
             {
@@ -80,7 +84,7 @@ namespace UnityEngine
         {
             foreach (var go in Roots()) DestroyNow(go);
             objects.Clear(); components.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
-            while (posted.TryDequeue(out _)) { }
+            while (posted.TryDequeue(out _) || postedLate.TryDequeue(out _)) { }
             lock (nextKeys) nextKeys.Clear();
             keys = new HashSet<KeyCode>();
             QuitRequested = false;

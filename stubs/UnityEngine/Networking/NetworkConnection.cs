@@ -33,10 +33,11 @@ namespace UnityEngine.Networking
             this.address = address;
         }
 
-        internal static void Post(Action work)
+        internal static void Post(Action work, bool late = false)
         {
             int posted = epoch;
-            Host.Post(() => { if (posted == epoch) work(); });
+            Action current = () => { if (posted == epoch) work(); };
+            if (late) Host.PostLate(current); else Host.Post(current);
         }
 
         internal void Attach(TcpClient client)
@@ -60,7 +61,7 @@ namespace UnityEngine.Networking
             {
                 if (!isConnected) return false;
                 if (immediate) local(msgType, payload);
-                else Post(() => local(msgType, payload));
+                else Post(() => local(msgType, payload), true); // the server to the host's own client: later in this frame
                 return true;
             }
             var s = stream;
