@@ -10,6 +10,7 @@ using EasyAR;
 using UnityEngine;
 using Xunit;
 using PF = EasyAR.Image.PixelFormat;
+using Image = UnityEngine.UI.Image;
 
 public class PhotoAndScannerTests
 {
@@ -213,5 +214,29 @@ public class PhotoAndScannerTests
         Assert.True(label.activeSelf);
         Run(0.2f);
         Assert.False(label.activeSelf);
+    }
+
+    // Job 12: the preview fills its loading bar with the upload's progress, then shows the photo in
+    // place of the bar.
+    [Fact]
+    public void PhotoPreviewShowsProgressThenThePhoto()
+    {
+        Host.Reset();
+        var preview = new GameObject("PhotoPreview").AddComponent<PhotoPreviewController>();
+        preview.image = new GameObject("Image").AddComponent<Image>();
+        preview.openPhotoButton = new GameObject("Open").AddComponent<UnityEngine.UI.Button>();
+        preview.loadingBar = new GameObject("LoadingBar").AddComponent<LoadingBar>();
+        preview.loadingBar.foreground = preview.loadingBar.gameObject.AddComponent<Image>();
+        preview.image.gameObject.SetActive(false);
+        preview.openPhotoButton.gameObject.SetActive(false);
+        preview.SendMessage("SetProgress", 0.4f);
+        Host.Frame(0.02f);
+        Assert.Equal(0.4f, preview.loadingBar.foreground.fillAmount);
+
+        var photo = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        preview.SetPhoto(photo);
+        Assert.Same(photo, preview.image.sprite);
+        Assert.True(preview.image.gameObject.activeSelf && preview.openPhotoButton.gameObject.activeSelf);
+        Assert.False(preview.loadingBar.gameObject.activeSelf);
     }
 }
