@@ -87,13 +87,20 @@ public static partial class Scenes
         var text = new StringBuilder(go.name + State(go) + "\n");
         foreach (var c in go.GetComponents<Component>())
         {
-            if (c is Transform) continue;
             text.Append("  ").Append(c.GetType().Name);
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 var value = f.GetValue(c);
                 if (!(value is UnityEventBase) && !(value is Nothing)) text.Append(' ').Append(f.Name).Append('=').Append(Format(value, 0));
             }
+            // the engine's own components show their settings, as the inspector does
+            if (c is Transform)
+                text.Append(" position=").Append(((Transform)c).position).Append(" rotation=").Append(((Transform)c).eulerAngles).Append(" scale=").Append(((Transform)c).localScale);
+            else if (c.GetType().Assembly == typeof(Component).Assembly)
+                foreach (var p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                    if (p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object) && p.GetIndexParameters().Length == 0
+                        && (p.PropertyType.IsValueType || p.PropertyType == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(p.PropertyType)))
+                        text.Append(' ').Append(p.Name).Append('=').Append(Format(p.GetValue(c), 0));
             text.Append('\n');
         }
         ShowUi(go.transform, "  ", true, text);
