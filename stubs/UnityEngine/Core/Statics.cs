@@ -20,7 +20,8 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)unscaledNow; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
+        static float scale = 1f;
+        public static float timeScale { get { return scale; } set { scale = value; Shown.Log("Time.timeScale", value); } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -36,7 +37,7 @@ namespace UnityEngine
         {
             now = unscaledNow = 0;
             deltaTime = unscaledDeltaTime = 0f;
-            timeScale = 1f;
+            scale = 1f;
             frameCount = 0;
         }
     }
@@ -86,8 +87,10 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Host.PersistentDataPath; } }
         public static bool isEditor { get { return false; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
+        static int frameRate = -1;
+        static bool background;
+        public static int targetFrameRate { get { return frameRate; } set { frameRate = value; Shown.Log("Application.targetFrameRate", value); } }
+        public static bool runInBackground { get { return background; } set { background = value; Shown.Log("Application.runInBackground", value); } }
 
         // Asks the host to end; scripts hear OnApplicationQuit and PlayerPrefs are written, as in Unity.
         public static void Quit()
@@ -239,16 +242,24 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
+    // The stand-in's screen: a setting that the player would show is logged when a script sets it.
+    static class Shown
+    {
+        internal static void Log(string setting, object value) { Debug.Log(setting + " = " + value); }
+    }
+
     public static class Screen
     {
         public static int width { get { return 1920; } }
         public static int height { get { return 1080; } }
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        static int sleep = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get { return sleep; } set { sleep = value; Shown.Log("Screen.sleepTimeout", value); } }
     }
 
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
+        static bool shown = true;
+        public static bool visible { get { return shown; } set { shown = value; Shown.Log("Cursor.visible", value); } }
     }
 
     public static class Handheld
