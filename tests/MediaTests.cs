@@ -1,6 +1,7 @@
 // Jobs 7 to 11: room videos, AR video sync, music, audio devices, sound effects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -251,11 +252,11 @@ public class MediaTests
         got.Clear(); // the speakers' registration may have sent the first selection
         var devices = AudioDeviceManager.Get();
         devices.SetAudioDevice(1);
-        Run(0.2f);
-        Assert.Equal("Headphones", got[0].audioDeviceName);
         devices.SetAudioDevice(1);
+        devices.SetAudioDevice(0); // a change after the repeat: what arrives before it shows whether the repeat sent
+        Until(() => got.Count >= 2, 10);
         Run(0.2f);
-        Assert.Single(got);
+        Assert.Equal(new[] { "Headphones", "Speakers" }, got.Select(m => m.audioDeviceName));
     }
 
     // ---- job 11: sound effects
