@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
+using static Frames;
 
 public class MediaTests
 {
@@ -31,21 +32,6 @@ public class MediaTests
     static void Run(float seconds, float dt = 0.05f)
     {
         for (float t = 0; t < seconds - 1e-4f; t += dt) { Host.Frame(dt); Thread.Sleep(1); }
-    }
-
-    // Frames in real time until the condition holds.
-    static void Until(Func<bool> done, double seconds)
-    {
-        var clock = Stopwatch.StartNew();
-        double last = 0;
-        while (!done())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
-            Thread.Sleep(15);
-            double now = clock.Elapsed.TotalSeconds;
-            Host.Frame((float)(now - last));
-            last = now;
-        }
     }
 
     static T Find<T>(string name) where T : Component { return Scenes.Find(name).GetComponent<T>(); }

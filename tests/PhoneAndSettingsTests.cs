@@ -10,6 +10,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Frames;
 
 public class PhoneAndSettingsTests
 {
@@ -35,21 +36,6 @@ public class PhoneAndSettingsTests
     static void Run(float seconds, float dt = 0.02f)
     {
         for (float t = 0; t < seconds - 1e-4f; t += dt) Host.Frame(dt);
-    }
-
-    // Frames in real time until the condition holds.
-    static void Until(Func<bool> done, double seconds)
-    {
-        var clock = Stopwatch.StartNew();
-        double last = 0;
-        while (!done())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
-            Thread.Sleep(15);
-            double now = clock.Elapsed.TotalSeconds;
-            Host.Frame((float)(now - last));
-            last = now;
-        }
     }
 
     [Fact]
