@@ -59,7 +59,7 @@ namespace UnityEngine.Networking
             var conn = client.connection = new NetworkConnection(0, "localServer") { isConnected = true, immediate = true };
             var onServer = NetworkServer.AddLocalClient(client);
             conn.local = (msgType, payload) => NetworkServer.Dispatch(onServer, msgType, payload);
-            NetworkConnection.Post(() => { if (client.connection == conn) client.Connected(conn); });
+            NetworkConnection.Post(() => { if (client.connection == conn) client.Connected(conn); }, true); // ahead of the server's messages to it
             return client;
         }
 
