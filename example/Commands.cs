@@ -115,7 +115,13 @@ public static partial class Scenes
         {
             if (c is InputField) line.Append(" InputField=").Append(Format(((InputField)c).text, 0));
             else if (c is Text) line.Append(" Text=").Append(Format(((Text)c).text, 0)).Append(" color=").Append(((Text)c).color);
-            else if (c is Image) line.Append(" Image sprite=").Append(Format(((Image)c).sprite, 0)).Append(" color=").Append(((Image)c).color);
+            else if (c is Image)
+            {
+                var image = (Image)c;
+                line.Append(" Image sprite=").Append(Format(image.sprite, 0));
+                if (image.sprite != null) line.Append(" (").Append(image.sprite.rect.width).Append('x').Append(image.sprite.rect.height).Append(')');
+                line.Append(" color=").Append(image.color).Append(" fillAmount=").Append(Format(image.fillAmount, 0));
+            }
             else if (c is Dropdown) line.Append(" Dropdown value=").Append(((Dropdown)c).value).Append(" options=").Append(Format(((Dropdown)c).options.Select(o => o.text), 0));
             else if (c is Button) line.Append(" Button interactable=").Append(((Button)c).interactable);
         }

@@ -152,6 +152,15 @@ public static partial class Scenes
         var photos = Photos();
         photos.photoStoragePath = System.IO.Path.Combine(s.DataPath, "photos");
         photos.photoDataComplete.AddListener(photos.SavePhoto);
+        var preview = Root("PhotoPreviewController").AddComponent<PhotoPreviewController>();
+        preview.image = Child(preview.transform, "Image").AddComponent<Image>();
+        preview.image.gameObject.SetActive(false);
+        preview.openPhotoButton = MakeButton(preview.transform, "OpenPhotoButton", "Open", preview.OpenPhotoExternal);
+        preview.openPhotoButton.gameObject.SetActive(false);
+        preview.loadingBar = Child(preview.transform, "LoadingBar").AddComponent<LoadingBar>();
+        preview.loadingBar.foreground = Child(preview.loadingBar.transform, "Foreground").AddComponent<Image>();
+        photos.retrievedPhotoPart.AddListener(preview.OnRetrievedPhotoPart);
+        photos.photoDataComplete.AddListener(preview.OnPhotoDataComplete);
         photos.EnteredPhotoDock.AddListener(cameraMode.OnCameraDocking);
         photos.LeftPhotoDock.AddListener(cameraMode.OnCameraUndocking);
         Chat();

@@ -27,4 +27,23 @@ public class PhotoPreviewController : MonoBehaviour
     {
         loadingBar.progress = completeness;
     }
+
+    public void OnRetrievedPhotoPart(PhotoData photo)
+    {
+        image.gameObject.SetActive(false);
+        openPhotoButton.gameObject.SetActive(false);
+        loadingBar.gameObject.SetActive(true);
+
+        SetProgress(photo.Completeness);
+    }
+
+    public void OnPhotoDataComplete(PhotoData photo)
+    {
+        var texture = new Texture2D(2, 2);
+        texture.LoadImage(photo.RawData);
+        SetPhoto(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
+
+        storagePath = photo.StoragePath;
+        photo.StoragePathSet += (sender, args) => storagePath = photo.StoragePath;
+    }
 }

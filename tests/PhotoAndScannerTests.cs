@@ -216,27 +216,34 @@ public class PhotoAndScannerTests
         Assert.False(label.activeSelf);
     }
 
-    // Job 12: the preview fills its loading bar with the upload's progress, then shows the photo in
-    // place of the bar.
+    // Job 12: on the server the preview's loading bar rises as the photo's parts arrive, then it shows
+    // the received JPEG upright and names the file that was saved.
     [Fact]
-    public void PhotoPreviewShowsProgressThenThePhoto()
+    public void PhotoPreviewShowsTheUploadThenTheSavedPhoto()
     {
         Host.Reset();
-        var preview = new GameObject("PhotoPreview").AddComponent<PhotoPreviewController>();
-        preview.image = new GameObject("Image").AddComponent<Image>();
-        preview.openPhotoButton = new GameObject("Open").AddComponent<UnityEngine.UI.Button>();
-        preview.loadingBar = new GameObject("LoadingBar").AddComponent<LoadingBar>();
-        preview.loadingBar.foreground = preview.loadingBar.gameObject.AddComponent<Image>();
-        preview.image.gameObject.SetActive(false);
-        preview.openPhotoButton.gameObject.SetActive(false);
-        preview.SendMessage("SetProgress", 0.4f);
-        Host.Frame(0.02f);
-        Assert.Equal(0.4f, preview.loadingBar.foreground.fillAmount);
+        string data = Data();
+        Scenes.Build(Settings.Parse(new[] { "server", "--port", "17960", "--discovery-port", "47960", "--data", data }));
+        Run(0.1f);
+        int w = Scenes.PatternWidth, h = Scenes.PatternHeight;
+        var picture = new Texture2D(w, h);
+        picture.SetPixels(Enumerable.Range(0, w * h).Select(i => i < w * h / 2 ? Color.blue : Color.red).ToArray()); // row 0 is the bottom
+        var photo = new PhotoData(picture.EncodeToJPG(), 1024);
+        var preview = Find<PhotoPreviewController>("PhotoPreviewController");
+        float fill = 0;
+        for (int i = 0; i < photo.TotalParts; i++)
+        {
+            CustomNetworkManager.Instance.client.Send(52, photo.GetPart(i));
+            Run(0.05f);
+            if (i == photo.TotalParts - 1) break;
+            Assert.True(preview.loadingBar.foreground.fillAmount > fill);
+            fill = preview.loadingBar.foreground.fillAmount;
+        }
 
-        var photo = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-        preview.SetPhoto(photo);
-        Assert.Same(photo, preview.image.sprite);
-        Assert.True(preview.image.gameObject.activeSelf && preview.openPhotoButton.gameObject.activeSelf);
-        Assert.False(preview.loadingBar.gameObject.activeSelf);
+        var shown = preview.image.sprite;
+        Assert.True(preview.image.gameObject.activeSelf && !preview.loadingBar.gameObject.activeSelf);
+        Assert.Equal(new Rect(0, 0, w, h), shown.rect);
+        Assert.True(shown.texture.GetPixel(0, 0).b > 0.9f && shown.texture.GetPixel(0, h - 1).r > 0.9f);
+        Assert.Equal(Directory.GetFiles(Path.Combine(data, "photos")).Single(), preview.storagePath);
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for Unity's textures (the engine and its GPU are not available here): Texture, Texture2D,
 // RenderTexture and WebCamTexture keep their pixels in memory, row 0 at the bottom as in Unity.
-// Texture2D.EncodeToJPG hands on to the StbImageWriteSharp package.
+// Texture2D.EncodeToJPG hands on to the StbImageWriteSharp package, Texture2D.LoadImage to StbImageSharp.
 using System;
 using System.IO;
+using StbImageSharp;
 using StbImageWriteSharp;
 
 namespace UnityEngine
@@ -99,9 +100,28 @@ namespace UnityEngine
                 }
             using (var stream = new MemoryStream())
             {
-                new ImageWriter().WriteJpg(rgb, width, height, ColorComponents.RedGreenBlue, stream, quality);
+                new ImageWriter().WriteJpg(rgb, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, quality);
                 return stream.ToArray();
             }
+        }
+
+        // Decodes a JPEG or PNG into this texture, which takes the image's size; false if the data is no image.
+        public bool LoadImage(byte[] data)
+        {
+            ImageResult image;
+            try { image = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { return false; }
+            width = image.Width;
+            height = image.Height;
+            format = TextureFormat.RGBA32;
+            pixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    int i = (y * width + x) * 4; // the file's first row is Unity's top row
+                    pixels[(height - 1 - y) * width + x] = new Color32(image.Data[i], image.Data[i + 1], image.Data[i + 2], image.Data[i + 3]);
+                }
+            return true;
         }
     }
 
