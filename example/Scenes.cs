@@ -6,6 +6,7 @@ using AudioStream;
 using EasyAR;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -147,6 +148,7 @@ public static partial class Scenes
             music.playlist.Add(new ServerMusicPlayer.PlaylistItem { music = Clip("music-" + (i + 1), 60f), loop = true, timeTrigger = triggers[i] });
 
         Root("ControlledAudioSourceOutputDevice").AddComponent<ControlledAudioSourceOutputDevice>(); // the room's speakers
+        AudioDropdown();
         var cameraMode = Root("ServerCameraMode").AddComponent<ServerCameraMode>();
         Popper(Child(cameraMode.transform, "DockedView"));
         var photos = Photos();
@@ -200,7 +202,6 @@ public static partial class Scenes
         var hint = Child(prefabs, "PreBakedHint").AddComponent<PreBakedHint>();
         hint.hintText = Label(hint.transform, "Text");
         preBaked.preBakedHintPrefab = hint.gameObject;
-        AudioDropdown();
     }
 
     static void MainScreen()
@@ -250,6 +251,28 @@ public static partial class Scenes
         scanner.chatScreenObjects.Add(chatScreen.gameObject);
         scanner.popupScreenObjects.Add(popup);
         scanner.gameObject.AddComponent<Shaker>();
+
+        // the phone's action buttons: a touch selects one, BulletManager shoots at it and runs its action
+        var camera = Root("MainCamera").AddComponent<Camera>();
+        camera.tag = "MainCamera"; camera.orthographic = true; camera.transform.position = new Vector3(0, 0, -10);
+        var bullets = Root("BulletManager").AddComponent<BulletManager>();
+        bullets.eventSystem = Root("EventSystem").AddComponent<EventSystem>();
+        bullets.actionDelay = 0.3f;
+        var bullet = Child(bullets.transform, "Bullet").AddComponent<ScalePopper2>();
+        bullet.fwScaleCurve = bullet.rvScaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        bullet.fwEnd = bullet.rvStart = 1f; bullet.fwDuration = bullet.rvDuration = 0.3f;
+        bullets.bullet = bullet.transform;
+        bullet.gameObject.SetActive(false);
+        var actions = Root("ActionButtons").transform;
+        MakeButton(actions, "ChatButton", "Chat", bullets.OnButtonHit).gameObject.AddComponent<ActionButton>().actionOnClick = ButtonAction.ToggleChat;
+        MakeButton(actions, "AdviceButton", "Ask advice", bullets.OnButtonHit).gameObject.AddComponent<ActionButton>().actionOnClick = ButtonAction.AskAdvice;
+
+        // the scanner's laser hum, quieter while docked or while the chat or the popup is open
+        var laser = Root("LaserVolumeController");
+        laser.AddComponent<AudioSource>().clip = Clip("laser-loop", 2f);
+        var hum = laser.AddComponent<LaserVolumeController>();
+        hum.volumeLooper = laser.AddComponent<VolumeLooper>();
+        hum.modifierSilent = 0.25f;
 
         Root("ARFlashlightManager").AddComponent<ARFlashlightManager>();
         Root("TorchToggler").AddComponent<TorchToggler>();

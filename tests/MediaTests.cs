@@ -219,7 +219,7 @@ public class MediaTests
             Assert.Contains("options=[\"Speakers\", \"Headphones\"]", screen.Command("show AudioDeviceDropdown", "Dropdown value="));
 
             int mark = screen.Mark;
-            AudioDeviceManager.Get().SetAudioDevice(1);
+            Assert.Equal("", Scenes.Execute("select AudioDeviceDropdown 1")); // the server's dropdown
             Assert.Contains("output 1 (Headphones)", screen.WaitFor("ControlledAudioSourceOutputDevice: output", 5, mark));
             Assert.Contains("Dropdown value=1", screen.Command("show AudioDeviceDropdown", "Dropdown value="));
 

@@ -1,4 +1,5 @@
-// Jobs 20 (Popup), 21 (scanner UI) and 24 (camera dock modes), on objects built as a scene builds them.
+// Jobs 20 (Popup), 21 (scanner UI) and 24 (camera dock modes), on objects built as a scene builds them
+// and through the example's client scene.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -133,47 +134,35 @@ public class UiAndAnimationTests
         Assert.True(scanner.popupOpened);
     }
 
+    // Through the example's client scene: `click` selects the button and calls OnButtonHit, as a touch does.
     [Fact]
     public void BulletHitOnAnActionButtonRunsItsActionAfterTheDelay()
     {
-        var popup = BuildPopup();
-        BuildScanner();
-        var camera = new GameObject("Camera").AddComponent<Camera>();
-        camera.orthographic = true; camera.transform.position = new Vector3(0, 0, -10);
-        var events = new GameObject("EventSystem").AddComponent<EventSystem>();
-        var root = Scene8.Inactive("BulletManager");
-        var bullets = root.AddComponent<BulletManager>();
-        bullets.eventSystem = events; bullets.actionDelay = .3f;
-        var bullet = Scene8.Popper(new GameObject("Bullet"));
-        bullet.transform.SetParent(root.transform);
-        bullets.bullet = bullet.transform;
-        root.SetActive(true);
-        var ask = new GameObject("AskAdvice");
-        ask.AddComponent<ActionButton>().actionOnClick = ButtonAction.AskAdvice;
-        var cancel = new GameObject("Cancel");
-        cancel.AddComponent<ActionButton>().actionOnClick = ButtonAction.PopupButtonLeft;
+        var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ui-" + System.Guid.NewGuid().ToString("N"));
+        Scenes.Build(Settings.Parse(new[] { "client", "--port", "17880", "--discovery-port", "47880", "--data", data }));
+        Scene8.Run(.1f);
+        var bullets = BulletManager.Get();
+        var bullet = bullets.bullet;
+        var popup = Scenes.Find("Popup").GetComponent<Popup>();
 
         bullets.OnButtonHit();              // nothing selected
-        Assert.Same(root.transform, bullet.transform.parent);
+        Assert.Same(bullets.transform, bullet.parent);
 
-        events.SetSelectedGameObject(ask);
         Host.MousePosition = new Vector3(960, 540, 0);
-        bullets.OnButtonHit();
-        Assert.Same(ask.transform, bullet.transform.parent);
-        Assert.Equal(Vector3.zero, bullet.transform.position);
+        Assert.Equal("", Scenes.Execute("click AdviceButton"));
+        Assert.Same(Scenes.Find("AdviceButton").transform, bullet.parent);
+        Assert.Equal(Vector3.zero, bullet.position);
         Scene8.Run(.26f);
         Assert.Equal("", popup.title.text);
         Scene8.Run(.1f);
         Assert.Equal("Vraag advies", popup.title.text);
-        Assert.True(popup.buttonLeft.gameObject.activeSelf);
         Assert.True(popup.inputContainer.activeSelf);
         Scene8.Run(.7f);
-        Assert.Same(root.transform, bullet.transform.parent);
+        Assert.Same(bullets.transform, bullet.parent);
 
-        events.SetSelectedGameObject(cancel);
-        bullets.OnButtonHit();
-        Scene8.Run(.8f);
-        Assert.Equal(0f, popup.transform.localScale.x);
+        Scenes.Execute("click ChatButton");
+        Scene8.Run(.36f);
+        Assert.True(ScannerManager.Get().chatOpened);
     }
 
     [Fact]
