@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Invoke(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return (T)Invoke(methodName, args); }
-        public T Get<T>(string fieldName) { return (T)Invoke(fieldName, new object[0]); }
         public T GetStatic<T>(string fieldName) { return (T)Invoke(fieldName, new object[0]); }
         public void Dispose() { }
 

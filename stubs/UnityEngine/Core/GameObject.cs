@@ -105,19 +105,9 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return Collect<T>(false, true, true); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return Collect<T>(true, includeInactive, false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Collect<T>(true, includeInactive, false); }
-        public T GetComponentInParent<T>() { return Collect<T>(false, false, false).FirstOrDefault(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Collect<T>(false, includeInactive, false); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var found = new List<Component>();
-            Collect(type, true, includeInactive, found);
-            return found.FirstOrDefault();
-        }
 
         // ---- messages: every MonoBehaviour of an active object, disabled ones included
         bool Send(string methodName, object value, bool down)
@@ -146,18 +136,5 @@ namespace UnityEngine
         }
 
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        // An active object by name, or by a path from a root ("Canvas/Panel/Button").
-        public static GameObject Find(string name)
-        {
-            var path = name.TrimStart('/').Split(new[] { '/' }, 2);
-            foreach (var go in path.Length == 1 ? Host.objects.ToList() : Host.Roots())
-            {
-                if (go.name != path[0]) continue;
-                var found = path.Length == 1 ? go.transform : go.transform.Find(path[1]);
-                if (!ReferenceEquals(found, null) && found.gameObject.activeInHierarchy) return found.gameObject;
-            }
-            return null;
-        }
     }
 }

@@ -241,11 +241,6 @@ namespace UnityEngine
             invokes.RemoveAll(j => ReferenceEquals(j.target, target) && (method == null || j.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Any(j => ReferenceEquals(j.target, target) && (method == null || j.method == method));
-        }
-
         // ---- coroutines: yield null, WaitForSeconds on scaled time, a nested IEnumerator, a Coroutine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {

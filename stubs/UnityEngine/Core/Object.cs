@@ -22,7 +22,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
         }
 
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -34,19 +33,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Host.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Host.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { } // one scene, never unloaded
 
         public static Object Instantiate(Object original) { return Serializer.Clone(original, null, true, null, default); }
         public static Object Instantiate(Object original, Transform parent) { return Serializer.Clone(original, parent, false, null, default); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Serializer.Clone(original, parent, instantiateInWorldSpace, null, default); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Serializer.Clone(original, null, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Serializer.Clone(original, parent, true, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         internal Object CloneObject()
         {
@@ -63,7 +54,6 @@ namespace UnityEngine
         }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
     }
 
@@ -78,12 +68,9 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
@@ -107,21 +94,15 @@ namespace UnityEngine
                 if (value) Host.Enable(this); else Host.Disable(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return live; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
         public void CancelInvoke() { Host.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Host.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
     }
 }

@@ -17,16 +17,13 @@ namespace UnityEngine
         internal static double now, unscaledNow; // kept in double so that sums of frame times stay exact enough
 
         public static float time { get { return (float)now; } }
-        public static float unscaledTime { get { return (float)unscaledNow; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         static float scale = 1f;
         public static float timeScale { get { return scale; } set { scale = value; Shown.Log("Time.timeScale", value); } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             now += deltaTime;
             unscaledNow += dt;
@@ -36,7 +33,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             now = unscaledNow = 0;
-            deltaTime = unscaledDeltaTime = 0f;
+            deltaTime = 0f;
             scale = 1f;
             frameCount = 0;
         }
@@ -49,12 +46,8 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return Host.IsDebugBuild; } }
 
         public static void Log(object message) { Write(LogType.Log, "Log", message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, "Log", message); }
         public static void LogWarning(object message) { Write(LogType.Warning, "LogWarning", message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, "LogWarning", message); }
         public static void LogError(object message) { Write(LogType.Error, "LogError", message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, "LogError", message); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
 
         public static void LogException(Exception exception)
         {
@@ -210,7 +203,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return Host.KeyPressed(key); }
         public static bool GetKeyDown(KeyCode key) { return Host.KeyPressed(key); }
         public static bool GetKeyUp(KeyCode key) { return Host.KeyPressed(key); }
-        public static float GetAxis(string axisName) { return 0f; }
         public static Vector3 mousePosition { get { return Host.MousePosition; } }
     }
 

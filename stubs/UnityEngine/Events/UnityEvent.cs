@@ -32,15 +32,12 @@ namespace UnityEngine.Events
         // A snapshot, so listeners added or removed during Invoke take effect from the next one;
         // as in Unity, a call on a destroyed object is skipped.
         protected Delegate[] Calls() { return calls.Where(c => ReferenceEquals(c.target, null) || c.target != null).Select(Bound).ToArray(); }
-
-        public void RemoveAllListeners() { calls.Clear(); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { foreach (UnityAction call in Calls()) call(); }
     }
 
@@ -48,7 +45,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Calls()) call(arg0); }
     }
 
@@ -56,7 +52,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> call in Calls()) call(arg0, arg1); }
     }
 }

@@ -51,15 +51,6 @@ namespace UnityEngine
 
         public Material(Shader shader) { this.shader = shader; }
 
-        public Material(Material source)
-        {
-            name = source.name;
-            shader = source.shader;
-            mainTexture = source.mainTexture;
-            color = source.color;
-            floats = new Dictionary<int, float>(source.floats);
-        }
-
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { floats[nameID] = value; }
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));

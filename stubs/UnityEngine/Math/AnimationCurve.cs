@@ -31,9 +31,6 @@ namespace UnityEngine
             set { list.Clear(); foreach (var k in value ?? new Keyframe[0]) AddKey(k); }
         }
 
-        public int length => list.Count;
-        public Keyframe this[int index] => list[index];
-
         // Inserts the key in time order; -1 when a key already stands at that time.
         public int AddKey(Keyframe key)
         {
@@ -45,16 +42,6 @@ namespace UnityEngine
         }
 
         public void RemoveKey(int index) { list.RemoveAt(index); }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            var old = list[index];
-            list.RemoveAt(index);
-            int i = AddKey(key);
-            if (i >= 0) return i;
-            list.Insert(index, old);
-            return index;
-        }
 
         public float Evaluate(float time)
         {
@@ -78,8 +65,5 @@ namespace UnityEngine
             float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 }

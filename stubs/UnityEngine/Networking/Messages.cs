@@ -35,7 +35,6 @@ namespace UnityEngine.Networking
         }
 
         public byte[] ToArray() { return stream.ToArray(); }
-        public byte[] AsArray() { return ToArray(); }
     }
 
     public class NetworkReader

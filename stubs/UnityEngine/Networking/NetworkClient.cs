@@ -27,7 +27,6 @@ namespace UnityEngine.Networking
         public NetworkClient() { allClients.Add(this); }
 
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-        public void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
         public void Connect(string serverIp, int serverPort)
         {

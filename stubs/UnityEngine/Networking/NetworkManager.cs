@@ -44,23 +44,11 @@ namespace UnityEngine.Networking
             return client;
         }
 
-        public void StopServer()
-        {
-            NetworkServer.Shutdown();
-            isNetworkActive = client != null;
-        }
-
         public void StopClient()
         {
             if (client != null) client.Shutdown();
             client = null;
             isNetworkActive = NetworkServer.active;
-        }
-
-        public void StopHost()
-        {
-            StopServer();
-            StopClient();
         }
 
         public bool IsClientConnected() { return client != null && client.isConnected; }
@@ -74,6 +62,5 @@ namespace UnityEngine.Networking
     public class NetworkBehaviour : MonoBehaviour
     {
         public bool isServer { get { return NetworkServer.active; } }
-        public bool isClient { get { return NetworkClient.active; } }
     }
 }

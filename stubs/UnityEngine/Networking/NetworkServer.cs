@@ -86,7 +86,6 @@ namespace UnityEngine.Networking
         }
 
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-        public static void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
         static byte[] Serialize(MessageBase msg)
         {

@@ -74,11 +74,6 @@ namespace UnityEngine.UI
 
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
 
-        public void AddOptions(List<string> options) {
-            foreach (string option in options) m_Options.Add(new OptionData(option));
-            RefreshShownValue();
-        }
-
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
     }
 }
