@@ -156,9 +156,17 @@ public class UiAndAnimationTests
         Assert.Equal("", popup.title.text);
         Scene8.Run(.1f);
         Assert.Equal("Vraag advies", popup.title.text);
+        Assert.True(popup.buttonLeft.gameObject.activeSelf);
         Assert.True(popup.inputContainer.activeSelf);
         Scene8.Run(.7f);
         Assert.Same(bullets.transform, bullet.parent);
+
+        var cancel = new GameObject("Cancel");
+        cancel.AddComponent<ActionButton>().actionOnClick = ButtonAction.PopupButtonLeft;
+        EventSystem.current.SetSelectedGameObject(cancel);
+        bullets.OnButtonHit();
+        Scene8.Run(.8f);
+        Assert.Equal(0f, popup.GetComponent<Image>().color.a);
 
         Scenes.Execute("click ChatButton");
         Scene8.Run(.36f);
