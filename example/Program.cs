@@ -46,8 +46,7 @@ public static class Program
             double wait = last + 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60) - clock.Elapsed.TotalSeconds;
             if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
         }
-        Thread.Sleep(200); // LogManager writes its buffer every 100 ms
-        Environment.Exit(0); // its writer thread never ends by itself
+        Host.Reset(); // the player destroys the scene as it quits: LogManager writes the rest of its log and its thread ends
         return 0;
     }
 }

@@ -61,5 +61,6 @@ public class ARObjectPositioner : MonoBehaviour {
 		objectToPosition.position = averageEstimator.center;
 		objectToPosition.LookAt (averageEstimator.forward + objectToPosition.position, averageEstimator.up);
 		objectToPosition.localScale = V3.one * averageEstimator.scaling;
+		ObjectPool<PositioningEstimators>.Put (averageEstimator);
 	}
 }

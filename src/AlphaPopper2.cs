@@ -47,7 +47,7 @@ public class AlphaPopper2 : MonoBehaviour {
 
     void Awake()
     {
-        if (skipFirst)
+        if (onAwake && skipFirst)
         {
             skipFirst = false;
             return;

@@ -1,7 +1,7 @@
 /*
  * Wraps calls into the current Android activity for volume and Wi-Fi status, and returns fixed
  * fallbacks whenever no activity was obtained. OnInitialize must run before the activity is used;
- * Wi-Fi reads go through CachedVariable wrappers built in the constructor.
+ * Wi-Fi reads go through CachedVariable wrappers built there, with the serialized cache age.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,13 +12,6 @@ public class AndroidPhoneManager : SingletonBehaviour<AndroidPhoneManager> {
 	AndroidJavaObject activity;
 	public float maxNetworkStatusCacheAge = 1f;
 
-	public AndroidPhoneManager() {
-		// The lambdas read activity at call time, so they work once OnInitialize sets it; the age
-		// given is the field's value at construction.
-		isWifiConnected = new CachedVariable<bool>(maxNetworkStatusCacheAge, () => activity.Call<bool>("isWifiConnected"));
-		wifiLevel = new CachedVariable<int>(maxNetworkStatusCacheAge, () => activity.Call<int>("getWifiLevel"));
-	}
-
 	protected override void OnDestroying() {
 	}
 
@@ -26,6 +19,9 @@ public class AndroidPhoneManager : SingletonBehaviour<AndroidPhoneManager> {
 	}
 
 	protected override void OnInitialize() {
+		// Built here rather than in a constructor, so that the serialized cache age is the one used.
+		isWifiConnected = new CachedVariable<bool>(maxNetworkStatusCacheAge, () => activity.Call<bool>("isWifiConnected"));
+		wifiLevel = new CachedVariable<int>(maxNetworkStatusCacheAge, () => activity.Call<int>("getWifiLevel"));
 		var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 	}

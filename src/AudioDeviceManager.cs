@@ -74,9 +74,12 @@ public class AudioDeviceManager : SingletonBehaviour<AudioDeviceManager> {
 	}
 
 	private void OnAudioDeviceSelectedMessage(AudioDeviceSelectedMessage audioDeviceSelectedMessage, int connId) {
-		if (audioDeviceSelectedMessage.deviceUniqueIdentifier == SystemInfo.deviceUniqueIdentifier) {
-			// The received name is mapped back to an index in this device's own list.
-			SetAudioDevice(availableDevices.IndexOf(audioDeviceSelectedMessage.audioDeviceName));
+		if (audioDeviceSelectedMessage.deviceUniqueIdentifier == SystemInfo.deviceUniqueIdentifier && availableDevices != null) {
+			// The received name is mapped back to an index in this device's own list; a name it lacks is ignored.
+			int audioDeviceIdx = availableDevices.IndexOf(audioDeviceSelectedMessage.audioDeviceName);
+			if (audioDeviceIdx >= 0) {
+				SetAudioDevice(audioDeviceIdx);
+			}
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using EasyAR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +13,7 @@ public class DeviceCamera : MonoBehaviour
 	public int height;
 
 	// Use this for initialization
-	void Start()
+	IEnumerator Start()
 	{
 		int scale = 4;
 		webcam = new WebCamTexture(1920 / scale, 1080 / scale);
@@ -20,6 +21,8 @@ public class DeviceCamera : MonoBehaviour
 		rawImage.texture.filterMode = FilterMode.Trilinear;
 		webcam.Play();
 		rawImage.color = Color.white;
+		// Until the first frame arrives the webcam reports a placeholder size and rotation.
+		while (!webcam.didUpdateThisFrame) yield return null;
 		webcamTransform.localEulerAngles = new Vector3(0, 0, -1) * webcam.videoRotationAngle;
 		webcamTransform.sizeDelta = new Vector2(webcam.width, webcam.height);
 		webcamTransform.sizeDelta = webcamTransform.sizeDelta * ((height + padding) / webcamTransform.sizeDelta.y);

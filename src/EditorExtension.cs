@@ -48,7 +48,7 @@ public static class EditorExtension {
         string path = AssetDatabase.GetAssetPath(texture);
 
         SerializedObject soTI = new SerializedObject(AssetImporter.GetAtPath(path));
-        SerializedProperty spAtlasTag = soTI.FindProperty("m_AssetBundleName");
+        SerializedProperty spAtlasTag = soTI.FindProperty("m_SpritePackingTag");
         spAtlasTag.stringValue = atlasName;
         soTI.ApplyModifiedProperties();
 
@@ -60,8 +60,8 @@ public static class EditorExtension {
 
         List<Color> reducedColor = new List<Color>();
 
-        float stepW = ((float)texture.width + 1) / width / texture.width;
-        float stepH = ((float)texture.height + 1) / height / texture.height;
+        float stepW = 1f / width;
+        float stepH = 1f / height;
 
         float halfStepH = stepH / 2;
         float halfStepW = stepW / 2;

@@ -164,7 +164,7 @@ public class GestureDetector : MonoBehaviour, IFingerChangeListener {
         foreach(TouchDetectorSet set in allDetectorSets){
             set.detector.OnTouchChange();
         }
-        foreach(FingerMetrics f in fingersActive){
+        foreach(FingerMetrics f in fingersActive.ToArray()){
             CheckResults(f);
         }
     }

@@ -49,7 +49,7 @@ public class GestureResult : InteractionResult{
         foreach (FingerMetrics metric in metrics)
         {
             d1 = Mathf.Max(d1, metric.startTime);
-            d2 = Mathf.Max(d1, metric.endTime);
+            d2 = Mathf.Max(d2, metric.endTime);
         }
         return d2 - d1;
     }

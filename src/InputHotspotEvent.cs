@@ -14,6 +14,7 @@ public class InputHotspotEvent {
     public GameObject listener;
 
     public UnityEvent onStart;
+    public UnityEvent onUpdate;
     public UnityEvent onEnd;
 
     private IInputListener iInputListener;
@@ -50,7 +51,7 @@ public class InputHotspotEvent {
 
     public void OnUpdate(InputResult result)
 	{
-        onEnd.Invoke();
+        onUpdate.Invoke();
         if (iInputListener != null)
         {
             iInputListener.OnInputUpdate(hotspot, result);

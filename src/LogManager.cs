@@ -19,7 +19,7 @@ public class LogManager : SingletonBehaviour<LogManager> {
         { LogType.Assert, "[ASSERT]" },
         { LogType.Warning, "[WARN]" },
         { LogType.Log, "[INFO]" },
-        { LogType.Exception, "[WARN]" }
+        { LogType.Exception, "[EXCEPTION]" }
     };
 
     string logFilePath;
@@ -29,6 +29,7 @@ public class LogManager : SingletonBehaviour<LogManager> {
     Encoding encoding = new UTF8Encoding(true);
 
     Thread logWriteThread;
+    volatile bool writing = true;
 
     protected override void OnInitialize()
     {
@@ -46,7 +47,7 @@ public class LogManager : SingletonBehaviour<LogManager> {
 
     public void LogWritingThread()
     {
-        while (true)
+        while (writing)
         {
             try
             {
@@ -93,7 +94,10 @@ public class LogManager : SingletonBehaviour<LogManager> {
 
     protected override void OnDestroying()
     {
-
+        // The writer thread ends, and what it had not written yet is written now.
+        writing = false;
+        if (logWriteThread != null) { logWriteThread.Join(); }
+        WriteLogToFile();
     }
 
     protected override void OnEnabling()

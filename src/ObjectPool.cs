@@ -23,7 +23,9 @@ public static class ObjectPool<T>
 	private static T Create() {
 		if(filler != null) {
 			filler(FILL_RATE);
-			if(pool.Count > 0) return pool.Pop();
+			lock (pool) {
+				if(pool.Count > 0) return pool.Pop();
+			}
 		}
 
 		return (T)Activator.CreateInstance(typeof(T));

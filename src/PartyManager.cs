@@ -57,6 +57,7 @@ public class PartyManager : MonoBehaviour
 	public static void FlashUI(Color color, float duration = 0.25f)
 	{
 		instance.uiFlashContainer.gameObject.SetActive(true);
+		instance.uiFlashContainer.color = color;
 		instance.uiFlashContainer.SendMessage("Unpop");
 		instance.uiFlashContainer.GetComponent<AlphaPopper2>().rvDuration = duration;
 	}
@@ -74,6 +75,7 @@ public class PartyManager : MonoBehaviour
 		
 		container.transform.position = position + instance.flashOffset;
 		
+		container.GetComponent<ParticleSystem>().startColor = color;
 		container.GetComponent<ConfettiScript>().Initialize();
 
 		Dump.me(container);

@@ -240,6 +240,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
         worker.RunWorkerAsync();
 
         while (worker.Result == null) {
+            if (!worker.IsBusy && worker.Result == null) { Debug.LogError("Could not convert the camera frame to a photo"); yield break; }
             yield return null;
         }
 
@@ -604,6 +605,8 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
         if (!Directory.Exists(directory)) { Directory.CreateDirectory(directory); }
 
         var path = Path.Combine(directory, filename);
+        // A second photo within the same second gets a numbered name instead of overwriting the first.
+        for (var n = 2; File.Exists(path); n++) { path = Path.Combine(directory, Path.GetFileNameWithoutExtension(filename) + "-" + n + ".jpg"); }
         File.WriteAllBytes(path, photo.RawData);
         photo.StoragePath = path;
     }

@@ -120,19 +120,21 @@ public class Popup : SingletonBehaviour<Popup>
 
 	public void ButtonPressLeft()
 	{
+		// Hidden before the action runs, so that a popup the action shows stays up.
+		HidePopup();
 		if (buttonLeftAction != null)
 		{
 			buttonLeftAction();
 		}
-		HidePopup();
 	}
 	public void ButtonPressRight()
 	{
+		// Hidden before the action runs, so that a popup the action shows stays up.
+		HidePopup();
 		if (buttonRightAction != null)
 		{
 			buttonRightAction();
 		}
-		HidePopup();
 	}
 	#endregion
 

@@ -101,7 +101,7 @@ public class RotationPopper2 : MonoBehaviour {
 
     void Awake()
     {
-        if (skipFirst)
+        if (onAwake && skipFirst)
         {
             skipFirst = false;
             return;

@@ -41,7 +41,7 @@ public class ScalePopper2 : MonoBehaviour {
 
     void Awake()
     {
-        if (skipFirst)
+        if (onAwake && skipFirst)
         {
             skipFirst = false;
             return;

@@ -141,7 +141,7 @@ public class SwitchScript : MonoBehaviour
     private void transitionForward()
     {
         target = 1;
-        time = 0f;
+        time = state * duration; // a reversal mid-way goes on from where it is
 
         gameObject.SetActive(true);
         events.onTransitionStart.Invoke();
@@ -156,7 +156,7 @@ public class SwitchScript : MonoBehaviour
     private void transitionBackward()
     {
         target = 0;
-        time = 0f;
+        time = (1f - state) * duration;
 
         gameObject.SetActive(true);
         events.onTransitionStart.Invoke();
@@ -193,7 +193,7 @@ public class SwitchScript : MonoBehaviour
             SwitchScript[] childs = GetComponentsInChildren<SwitchScript>();
             foreach (SwitchScript s in childs)
             {
-                s.transitionForward();
+                if (s != this) s.transitionForward();
             }
         }
 
@@ -207,7 +207,7 @@ public class SwitchScript : MonoBehaviour
             SwitchScript[] childs = GetComponentsInChildren<SwitchScript>();
             foreach (SwitchScript s in childs)
             {
-                s.transitionBackward();
+                if (s != this) s.transitionBackward();
             }
         }
 

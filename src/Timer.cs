@@ -7,7 +7,7 @@ public class Timer : NetworkBehaviour {
 
 	public float Timeleft {
 		get {
-			 return countdownSeconds = UnityEngine.Time.time - startTime;
+			 return countdownSeconds - (UnityEngine.Time.time - startTime);
 		}
 	}
 

@@ -102,7 +102,7 @@ public class VibrationManager : MonoBehaviour
 		for(int i = 0; i < vibrationJobs.Count; i++) {
 			if(vibrationJobs[i].time <= Time.time) {
 				Vibrate(vibrationJobs[i]);
-				vibrationJobs.RemoveAt(i);
+				vibrationJobs.RemoveAt(i--);
 			}
 		}
 	}
@@ -145,7 +145,7 @@ public class VibrationManager : MonoBehaviour
 		instance.vibrationJobs.Add(new LengthyVibrationJob() { ms = milliseconds, time = Time.time + delay});
 }
 
-	public static void DelayedVibrate(float delay, long[] pattern, int repeat = 1)
+	public static void DelayedVibrate(float delay, long[] pattern, int repeat = -1)
 	{
 		if(quit)
 			return;
@@ -165,7 +165,7 @@ public class VibrationManager : MonoBehaviour
 		}            
 	}
 
-	public static void Vibrate(long[] pattern, int repeat = 1)
+	public static void Vibrate(long[] pattern, int repeat = -1)
 	{
 		Initialize();
 

@@ -313,7 +313,7 @@ public class ClientVideoPlayer : MonoBehaviour
     {
         if (state == VideoEvent.PAUSED) return;
 
-        Reset(stopOnPause ? 0 : (time - onPauseRewind));
+        Reset(stopOnPause ? 0 : ((float)player.time - onPauseRewind));
         player.Pause();
 
         //Make sure to send a notice

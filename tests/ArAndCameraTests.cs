@@ -163,6 +163,7 @@ public class ArAndCameraTests
         camera.padding = 20;
         go.SetActive(true);
         Host.Frame(0.02f);
+        Host.Frame(0.02f); // the webcam's first frame: its real size
 
         var webcam = Assert.IsType<WebCamTexture>(camera.rawImage.texture);
         Assert.True(webcam.isPlaying);

@@ -66,6 +66,10 @@ public class EffectsTests
         target.position = new Vector3(0, 9, 0);
         Host.Frame(.02f);
         Assert.Equal(new Vector3(0, 9, 0), root.transform.position);
+
+        var bouncy = (ButtonsAttribute)typeof(MoveScript).GetField("bouncyRecommended").GetCustomAttributes(typeof(ButtonsAttribute), false)[0];
+        root.SendMessage(bouncy.methods[0]); // the inspector's bouncy "In" button
+        Assert.True(move.position.curve.Evaluate(.42f) < .5f); // eases in, where the Out preset was past 1
     }
 
     [Fact]
@@ -84,7 +88,8 @@ public class EffectsTests
         parent.propagateToChildren = true;
         child.activeState0 = false;
         root.SetActive(true);
-        int forwardEnds = 0, backwardEnds = 0;
+        int forwardEnds = 0, backwardEnds = 0, forwardStarts = 0;
+        parent.events.onTransitionForwardStart.AddListener(() => forwardStarts++);
         child.events.onTransitionForwardEnd.AddListener(() => forwardEnds++);
         child.events.onTransitionBackwardEnd.AddListener(() => backwardEnds++);
 
@@ -95,12 +100,19 @@ public class EffectsTests
         Assert.Equal(new Vector3(5, 0, 0), parent.transform.position);
         Assert.Equal(Vector3.one * 3, child.transform.localScale);
         Assert.Equal(1, forwardEnds);
+        Assert.Equal(1, forwardStarts);
 
         parent.Switch();
         Scene8.Run(.6f);
         Assert.Equal(Vector3.zero, parent.transform.position);
         Assert.Equal(1, backwardEnds);
         Assert.False(child.gameObject.activeSelf);   // inactive in state 0
+
+        parent.TransitionForward();
+        Scene8.Run(.26f);
+        parent.Switch();   // back from half-way, not from the far end
+        Host.Frame(.02f);
+        Assert.InRange(parent.transform.position.x, 1f, 4f);
     }
 
     [Fact]

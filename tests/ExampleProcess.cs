@@ -73,6 +73,13 @@ public sealed class ExampleProcess : IDisposable
         lock (lines) return string.Join("\n", lines.Skip(mark));
     }
 
+    // Ends the input, as the player's quit does; true if the process then ends by itself in time.
+    public bool EndsWithin(double seconds)
+    {
+        process.StandardInput.Close();
+        return process.WaitForExit((int)(seconds * 1000));
+    }
+
     public void Dispose()
     {
         try { if (!process.HasExited) process.Kill(true); } catch (InvalidOperationException) { }

@@ -211,5 +211,6 @@ public class LibraryTests
                 texture.SetPixel(x, y, new Color(x < 4 ? 0f : 1f, y < 4 ? 0f : 1f, 0f, 1f));
         Assert.Equal(new[] { new Color(0f, 0f, 0f, 1f), new Color(1f, 0f, 0f, 1f), new Color(0f, 1f, 0f, 1f), new Color(1f, 1f, 0f, 1f) },
             texture.GetResizedColors(2, 2));
+        Assert.Equal(36, texture.GetResizedColors(6, 6).Count);
     }
 }

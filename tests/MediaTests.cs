@@ -155,6 +155,11 @@ public class MediaTests
         video.OnShow();
         Run(4f);
         Assert.Equal(2, firsts);
+
+        video.OnShow();
+        Run(2f);
+        video.OnHide(); // paused a second back from where it was
+        Assert.InRange(video.player.time, 0.9, 1.1);
     }
 
     // ---- job 9: music
@@ -234,7 +239,7 @@ public class MediaTests
     {
         Build("server", 7);
         var got = new List<AudioDeviceSelectedMessage>();
-        Listen(7, AudioDeviceSelectedMessage.MESSAGE_ID, got);
+        var client = Listen(7, AudioDeviceSelectedMessage.MESSAGE_ID, got);
         got.Clear(); // the speakers' registration may have sent the first selection
         var devices = AudioDeviceManager.Get();
         devices.SetAudioDevice(1);
@@ -243,6 +248,11 @@ public class MediaTests
         Until(() => got.Count >= 2, 10);
         Run(0.2f);
         Assert.Equal(new[] { "Headphones", "Speakers" }, got.Select(m => m.audioDeviceName));
+
+        client.Send(AudioDeviceSelectedMessage.MESSAGE_ID, new AudioDeviceSelectedMessage("Projector", "room-pc")); // not among the outputs
+        Run(0.3f);
+        Assert.Equal(0, devices.selectedOutputDeviceIdx);
+        Assert.Equal(2, got.Count);
     }
 
     // ---- job 11: sound effects

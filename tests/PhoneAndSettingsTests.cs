@@ -14,8 +14,7 @@ using static Frames;
 
 public class PhoneAndSettingsTests
 {
-    // Ports 18050-18099 and 48050-48099: n picks a pair. The data folders stay, as LogManager's
-    // writer thread never ends and goes on writing there.
+    // Ports 18050-18099 and 48050-48099: n picks a pair.
     static string Data() { return Path.Combine(Path.GetTempPath(), "phone-tests", Guid.NewGuid().ToString("N")); }
 
     static void Build(string role, int n, params string[] more)
@@ -67,11 +66,11 @@ public class PhoneAndSettingsTests
         new GameObject("VibrationManager").AddComponent<VibrationManager>();
         Host.Frame(0.02f);
         VibrationManager.DelayedVibrate(0.5f, 200);
-        VibrationManager.DelayedVibrate(0.5f, new long[] { 0, 100 }, 1);
+        VibrationManager.DelayedVibrate(0.5f, new long[] { 0, 100 });
         Run(0.4f);
         Assert.Empty(StandInPhone.VibratorLog);
         Run(0.2f);
-        Assert.Equal(new[] { "vibrate(200)", "vibrate([0, 100], 1)" }, StandInPhone.VibratorLog);
+        Assert.Equal(new[] { "vibrate(200)", "vibrate([0, 100], -1)" }, StandInPhone.VibratorLog); // -1: the pattern plays once
     }
 
     // The phone's status bar, with a server process that runs, then stops.
@@ -154,6 +153,20 @@ public class PhoneAndSettingsTests
         var content = WaitForFile(log.fullLogFileName, "a warning");
         Assert.Contains("[INFO] a line(PhoneAndSettingsTests:LogManagerWritesEveryLineToTheRolesFile())\r\n", content);
         Assert.Contains("[WARN] a warning(UnityEngine.Debug:LogWarning(Object))\r\nUnityEngine.Debug:LogWarning(Object)\nPhoneAndSettingsTests:", content);
+    }
+
+    [Fact]
+    public void QuittingEndsTheLogWriterAfterItsLastLine()
+    {
+        var data = Data();
+        using (var client = new ExampleProcess("client", new Dictionary<string, string> {
+            { "ESCAPE_PORT", "18054" }, { "ESCAPE_DISCOVERY_PORT", "48054" }, { "ESCAPE_DATA", data } }))
+        {
+            client.WaitFor("Determined full log file path", 20);
+            Assert.True(client.EndsWithin(10));
+        }
+        var lines = File.ReadAllLines(Directory.GetFiles(Path.Combine(data, "log"), "*.log", SearchOption.AllDirectories).Single());
+        Assert.Contains("EasyAR engine: quit", lines.Last(l => l.Contains("[INFO]"))); // logged as the player quits
     }
 
     [Fact]

@@ -141,6 +141,11 @@ public class PhotoAndScannerTests
         Assert.True(received.Complete);
         manager.SavePhoto(received);
         Assert.Equal(bytes, File.ReadAllBytes(received.StoragePath));
+
+        var second = new PhotoData(new byte[] { 1, 2, 3 }, 1024); // from another phone, within the same second
+        manager.SavePhoto(second);
+        Assert.NotEqual(received.StoragePath, second.StoragePath);
+        Assert.Equal(bytes, File.ReadAllBytes(received.StoragePath));
     }
 
     // Job 13: the star scanner's tag turns its targets and the torch on for starScannerEnabledTime

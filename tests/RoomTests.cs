@@ -144,7 +144,7 @@ public class RoomTests
 
     // Job 3: a client process counts down on the server's clock, a minute ahead of its own; its
     // DisableWhenConnected goes inactive. The older version's pair sends the host's clock on
-    // connection and every syncTimeout seconds.
+    // connection and every syncTimeout seconds; its Timer counts down on the server.
     [Fact]
     public void ClientsCountDownOnTheServersClock()
     {
@@ -168,6 +168,8 @@ public class RoomTests
         var sync = new GameObject("TimeSynchronizationManager");
         var syncTime = sync.AddComponent<SyncTimeManager>();
         sync.AddComponent<TimeSynchronizationManager>();
+        var timer = sync.AddComponent<Timer>(); // the older version's countdown, on the server
+        timer.countdownSeconds = 60f;
         Run(1f);
         NetworkClient bare;
         var times = Bare<TimeMessage>(8, TimeMessage.MESSAGE_ID, out bare);
@@ -175,6 +177,7 @@ public class RoomTests
         Assert.Equal(3, times.Count);
         Assert.InRange(times[2].time - times[1].time, 1.9f, 2.1f);
         Assert.InRange(syncTime.time - Time.time, -0.1f, 0.1f);
+        Assert.InRange(timer.Timeleft, 60f - Time.time - 0.1f, 60f - Time.time + 0.1f);
     }
 
     // Job 4; the main screen on the server's data folder (PlayerPrefs are the machine's).

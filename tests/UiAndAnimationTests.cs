@@ -104,6 +104,13 @@ public class UiAndAnimationTests
         Assert.Equal(1, yes);
         Scene8.Run(.4f);
         Assert.Equal(0f, popup.transform.localScale.x);
+
+        popup.ShowPopup("Zeker?", "").SetMainButton("Ja", () => popup.ShowPopup("Verstuurd", ""), Popup.ButtonStyle.POSITIVE);
+        Scene8.Run(.4f);
+        popup.ButtonPressRight();   // its action shows a follow-up popup
+        Scene8.Run(.4f);
+        Assert.Equal("Verstuurd", popup.title.text);
+        Assert.Equal(1f, popup.transform.localScale.x);
     }
 
     [Fact]

@@ -119,7 +119,12 @@ namespace UnityEngine
         {
             var m = Find(c.GetType(), name, withArg);
             if (m == null) return false;
-            try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null); }
+            try
+            {
+                // A Start that returns IEnumerator runs as a coroutine, as in Unity.
+                if (m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null) is IEnumerator routine)
+                    StartCoroutine((MonoBehaviour)c, routine);
+            }
             catch (Exception e) { Debug.LogException(e); }
             return true;
         }

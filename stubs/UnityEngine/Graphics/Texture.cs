@@ -155,12 +155,15 @@ namespace UnityEngine
 
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public override int width { get { return DefaultWidth; } set { } }
-        public override int height { get { return DefaultHeight; } set { } }
+        // As in Unity, the size is a 16x16 placeholder until the camera's first frame, which comes the frame after Play.
+        public override int width { get { return didUpdateThisFrame ? DefaultWidth : 16; } set { } }
+        public override int height { get { return didUpdateThisFrame ? DefaultHeight : 16; } set { } }
         public int videoRotationAngle => 0;
         public bool isPlaying { get; private set; }
+        public bool didUpdateThisFrame => isPlaying && Time.frameCount > playedAt;
+        int playedAt;
 
-        public void Play() { isPlaying = true; }
+        public void Play() { isPlaying = true; playedAt = Time.frameCount; }
         public void Stop() { isPlaying = false; }
     }
 }
