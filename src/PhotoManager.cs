@@ -240,6 +240,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
         worker.RunWorkerAsync();
 
         while (worker.Result == null) {
+            // Result is read again after IsBusy: the worker sets it before it stops being busy.
             if (!worker.IsBusy && worker.Result == null) { Debug.LogError("Could not convert the camera frame to a photo"); yield break; }
             yield return null;
         }

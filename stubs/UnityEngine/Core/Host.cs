@@ -79,7 +79,7 @@ namespace UnityEngine
             keys = new HashSet<KeyCode>();
         }
 
-        // For tests: every object is destroyed now and the engine's state starts over.
+        // For tests, and for the example's quit: every object is destroyed now and the engine's state starts over.
         public static void Reset()
         {
             foreach (var go in Roots()) DestroyNow(go);
