@@ -1,4 +1,4 @@
-// Jobs 26 and 27: AR placement, EasyAR's start, pause, resume and quit, the device camera, the blit.
+// AR placement, EasyAR's start, pause, resume and quit, the device camera, the blit.
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Jobs 5 and 6: chat between the roles and hints, through the example's scenes (in-process, the
+// Chat between the roles and hints, through the example's scenes (in-process, the
 // server role is a host) and, for the roles together, through the example's processes.
 using System;
 using System.Collections.Generic;
@@ -50,7 +50,7 @@ public class ChatAndHintTests
         return output;
     }
 
-    // Job 5: the controller's FATHER message reaches every role, the phone's balloons and the main
+    // The controller's FATHER message reaches every role, the phone's balloons and the main
     // screen; the phone's ask-advice popup sends a PLAYER question, its cancel button nothing.
     [Fact]
     public void ChatReachesEveryRoleAndThePhoneAsksAdvice()
@@ -88,7 +88,7 @@ public class ChatAndHintTests
         }
     }
 
-    // Job 6: the editor's hint, then a pre-built item's, shows on the role's HintShower; the pre-built
+    // The editor's hint, then a pre-built item's, shows on the role's HintShower; the pre-built
     // list holds each category with its hints and the pre-baked list one entry per non-empty line.
     [Fact]
     public void HintsFromTheEditorAndThePreBuiltListShowOnTheHintShower()

@@ -1,4 +1,4 @@
-// Jobs 22 (animations) and 23 (spawning and pooling): components that work on their own object,
+// Animations, spawning and pooling: components that work on their own object,
 // built as a scene builds them and run frame by frame.
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Job 28, the library: the first commit's collection, pooling, geometry, easing, caching and texture helpers.
+// The library: the game's collection, pooling, geometry, easing, caching and texture helpers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 7 to 11: room videos, AR video sync, music, audio devices, sound effects.
+// Room videos, AR video sync, music, audio devices, sound effects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,7 +50,7 @@ public class MediaTests
         return client;
     }
 
-    // ---- job 7: room videos
+    // ---- room videos
     [Fact]
     public void RoomVideoCommandsReachClientsAndAClientsStopEndsTheVideo()
     {
@@ -92,7 +92,7 @@ public class MediaTests
         Assert.Equal(1, starts);
     }
 
-    // ---- job 8: AR video sync, one phone in process, one in its own process
+    // ---- AR video sync, one phone in process, one in its own process
     [Fact]
     public void APhonesVideoStateReachesTheServerAndTheOtherPhoneFollows()
     {
@@ -162,7 +162,7 @@ public class MediaTests
         Assert.InRange(video.player.time, 0.9, 1.1);
     }
 
-    // ---- job 9: music
+    // ---- music
     [Fact]
     public void MusicFollowsThePlaylistTriggersAndStopsOnReset()
     {
@@ -212,7 +212,7 @@ public class MediaTests
         Assert.True(music.audioPlayer1.time > 2.5f); // never restarted
     }
 
-    // ---- job 10: audio devices
+    // ---- audio devices
 
     [Fact]
     public void TheMainScreensOutputsFillTheDropdownAndFollowTheServersSelection()
@@ -255,7 +255,7 @@ public class MediaTests
         Assert.Equal(2, got.Count);
     }
 
-    // ---- job 11: sound effects
+    // ---- sound effects
     class Listener : ISFXListener
     {
         public List<string> calls = new List<string>();

@@ -1,4 +1,4 @@
-// Job 28: every network message of the game survives a round trip through NetworkWriter and NetworkReader.
+// Every network message of the game survives a round trip through NetworkWriter and NetworkReader.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 15, 16, 18 and 19: vibration and shakes, phone status, file log, app settings and frame rate,
+// Vibration and shakes, phone status, file log, app settings and frame rate,
 // on the stand-in phone: the roles' scenes from the example's builder, single components as it builds them.
 using System;
 using System.Collections.Generic;

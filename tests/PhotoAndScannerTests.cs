@@ -1,4 +1,4 @@
-// Jobs 12 (photo booth), 13 (star scanner), 14 (torch) and 17 (NFC tester) on the phone, through the
+// Photo booth, star scanner, torch and NFC tester on the phone, through the
 // example's client scene (in-process, no server) and, server and client together, its processes.
 using System;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ public class PhotoAndScannerTests
 
     static T Find<T>(string name) where T : Component { return Scenes.Find(name).GetComponent<T>(); }
 
-    // Job 12: the phone docks by NFC, the server sees it and sends take-photo; the phone counts down
+    // The phone docks by NFC, the server sees it and sends take-photo; the phone counts down
     // with beeps and torch, captures the camera's pattern and uploads it; the server plays its shutter
     // and saves the JPEG; the phone leaves the dock; a reset clears the dock.
     [Fact]
@@ -148,7 +148,7 @@ public class PhotoAndScannerTests
         Assert.Equal(bytes, File.ReadAllBytes(received.StoragePath));
     }
 
-    // Job 13: the star scanner's tag turns its targets and the torch on for starScannerEnabledTime
+    // The star scanner's tag turns its targets and the torch on for starScannerEnabledTime
     // synced seconds, with its events; another tag does nothing; a room reset turns it off at once.
     [Fact]
     public void StarScannerTagLightsTargetsAndTorchForItsTime()
@@ -177,7 +177,7 @@ public class PhotoAndScannerTests
         Assert.False(stars.starScannerActive || CameraDeviceBaseBehaviour.TorchOn);
     }
 
-    // Job 14: the torch stays on while any request (toggler, flash) holds it; a reset drops every
+    // The torch stays on while any request (toggler, flash) holds it; a reset drops every
     // request, the count never going below none; a resume lights it again.
     [Fact]
     public void TorchStaysOnWhileAnyRequestHoldsIt()
@@ -205,7 +205,7 @@ public class PhotoAndScannerTests
         Assert.Equal(1, lit);
     }
 
-    // Job 17: the NFC test tag shows the label for nfcScannerWorksLabelShowTime seconds; another tag nothing.
+    // The NFC test tag shows the label for nfcScannerWorksLabelShowTime seconds; another tag nothing.
     [Fact]
     public void NfcTesterShowsItsLabelForTheTestTagOnly()
     {
@@ -221,7 +221,7 @@ public class PhotoAndScannerTests
         Assert.False(label.activeSelf);
     }
 
-    // Job 12: on the server the preview's loading bar rises as the photo's parts arrive, then it shows
+    // On the server the preview's loading bar rises as the photo's parts arrive, then it shows
     // the received JPEG upright and names the file that was saved.
     [Fact]
     public void PhotoPreviewShowsTheUploadThenTheSavedPhoto()

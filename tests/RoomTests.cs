@@ -1,4 +1,5 @@
-// Jobs 1-4 and 25 through the example's scenes (the server is a host), bare clients and a client process.
+// Room state, escape timer, clock sync, saved state and state displays through the example's scenes
+// (the server is a host), bare clients and a client process.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -58,7 +59,7 @@ public class RoomTests
         return got;
     }
 
-    // Job 1: commands reach the core objects and every client; a new connection gets the state; a
+    // Commands reach the core objects and every client; a new connection gets the state; a
     // client's state message sets it; message 59 completes the room.
     [Fact]
     public void RoomStateReachesTheCoreObjectsAndEveryClient()
@@ -101,7 +102,7 @@ public class RoomTests
         Assert.Single(states);
     }
 
-    // Job 2: start, stop, ModifyTime, reset; the timer goes to clients on connection and change.
+    // Start, stop, ModifyTime, reset; the timer goes to clients on connection and change.
     [Fact]
     public void EscapeTimerCountsDownHoldsShiftsAndReachesClients()
     {
@@ -142,7 +143,7 @@ public class RoomTests
         Assert.Equal(2, over);
     }
 
-    // Job 3: a client process counts down on the server's clock, a minute ahead of its own; its
+    // A client process counts down on the server's clock, a minute ahead of its own; its
     // DisableWhenConnected goes inactive. The older version's pair sends the host's clock on
     // connection and every syncTimeout seconds; its Timer counts down on the server.
     [Fact]
@@ -180,7 +181,7 @@ public class RoomTests
         Assert.InRange(timer.Timeleft, 60f - Time.time - 0.1f, 60f - Time.time + 0.1f);
     }
 
-    // Job 4; the main screen on the server's data folder (PlayerPrefs are the machine's).
+    // Saved state; the main screen on the server's data folder (PlayerPrefs are the machine's).
     [Fact]
     public void ARestartRestoresTheRoomWithTheTimerShiftedByTheDowntime()
     {
@@ -222,7 +223,7 @@ public class RoomTests
         Assert.Equal(EscapeRoomState.PAUSED, EscapeRoomManager.Get().state);
     }
 
-    // Job 25, with a GameObjectStatusLogger on a state object.
+    // State displays, with a GameObjectStatusLogger on a state object.
     [Fact]
     public void StateDisplaysFollowTheRoom()
     {

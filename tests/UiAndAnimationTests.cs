@@ -1,4 +1,4 @@
-// Jobs 20 (Popup), 21 (scanner UI) and 24 (camera dock modes), on objects built as a scene builds them
+// Popup, scanner UI and camera dock modes, on objects built as a scene builds them
 // and through the example's client scene.
 using UnityEngine;
 using UnityEngine.EventSystems;
