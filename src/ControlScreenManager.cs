@@ -19,7 +19,7 @@ public class ControlScreenManager : SingletonBehaviour<ControlScreenManager>
 
     protected override void OnInitialize()
     {
-        NetworkServer.RegisterHandler(62, OnRoomVideoStoppedMessage);
+        NetworkServer.RegisterHandler(CustomMsgTypes.RoomVideoStopped, OnRoomVideoStoppedMessage);
     }
 
     /// <summary>
@@ -57,7 +57,7 @@ public class ControlScreenManager : SingletonBehaviour<ControlScreenManager>
         RoomVideoPlayMessage videoPlayMessage = new RoomVideoPlayMessage();
         videoPlayMessage.video = RoomVideos.NONE;
         videoPlayMessage.play = false;
-        NetworkServer.SendToAll(57, videoPlayMessage);
+        NetworkServer.SendToAll(CustomMsgTypes.RoomVideoPlay, videoPlayMessage);
     }
 
     public void SendStartIntroVideoMessage()
@@ -67,7 +67,7 @@ public class ControlScreenManager : SingletonBehaviour<ControlScreenManager>
         RoomVideoPlayMessage videoPlayMessage = new RoomVideoPlayMessage();
         videoPlayMessage.video = RoomVideos.INTRO;
         videoPlayMessage.play = true;
-        NetworkServer.SendToAll(57, videoPlayMessage);
+        NetworkServer.SendToAll(CustomMsgTypes.RoomVideoPlay, videoPlayMessage);
     }
 
     public void SendStartOutroVideoMessage()
@@ -77,6 +77,6 @@ public class ControlScreenManager : SingletonBehaviour<ControlScreenManager>
         RoomVideoPlayMessage videoPlayMessage = new RoomVideoPlayMessage();
         videoPlayMessage.video = RoomVideos.OUTRO;
         videoPlayMessage.play = true;
-        NetworkServer.SendToAll(57, videoPlayMessage);
+        NetworkServer.SendToAll(CustomMsgTypes.RoomVideoPlay, videoPlayMessage);
     }
 }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 public class EscapeRoomManager : SingletonBehaviour<EscapeRoomManager> {
 
-	const short EndEscapeRoomMsgType = 59;
+	const short EndEscapeRoomMsgType = CustomMsgTypes.EndEscapeRoom;
 	
 	[Buttons(
 		"Start", "SendStartEscapeRoomMessage",

@@ -143,7 +143,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
 
     public void SendTakePhotoCommand() {
         if (!CustomNetworkManager.Instance.IsServer) { return; }
-        NetworkServer.SendToAll(54, new TakePhotoMessage());
+        NetworkServer.SendToAll(CustomMsgTypes.TakePhotoMessage, new TakePhotoMessage());
     }
 
     public void StartPhotoCaptureWithCountdown() {
@@ -226,7 +226,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
         }
 
         if (CustomNetworkManager.Instance.client != null) {
-            CustomNetworkManager.Instance.client.Send(56,
+            CustomNetworkManager.Instance.client.Send(CustomMsgTypes.PhotoCountdownFinished,
                 new PhotoCountdownFinishedMessage());
 
             SingletonBehaviour<ARFlashlightManager>.Get().SetTorchEnabled(false);
@@ -444,7 +444,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
                 while (i <= packetsAllowedToSend && (i < photoData.TotalParts))
                 {
                     var message = photoData.GetPart(i);
-                    CustomNetworkManager.Instance.client.Send(52, message);
+                    CustomNetworkManager.Instance.client.Send(CustomMsgTypes.PhotoDataMessage, message);
                     i++;
                 }
                 currentlySendingPhotoLastPartSend = i;
@@ -539,7 +539,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
             return;
         }
 
-        client.Send(53,
+        client.Send(CustomMsgTypes.PhotoDockStatusChanged,
             new PhotoDockStatusChangedMessage {
                 inPhotoDock = SelfInDock,
                 guid = CustomNetworkManager.Instance.currentGuid
@@ -547,16 +547,16 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
     }
 
     private void RegisterServerMessages() {
-        NetworkServer.RegisterHandler(52, OnPhotoDataMessage);
-        NetworkServer.RegisterHandler(53, OnPhotoDockStatusChangedMessage);
-        NetworkServer.RegisterHandler(56, OnPhotoCountdownFinishedMessage);
+        NetworkServer.RegisterHandler(CustomMsgTypes.PhotoDataMessage, OnPhotoDataMessage);
+        NetworkServer.RegisterHandler(CustomMsgTypes.PhotoDockStatusChanged, OnPhotoDockStatusChangedMessage);
+        NetworkServer.RegisterHandler(CustomMsgTypes.PhotoCountdownFinished, OnPhotoCountdownFinishedMessage);
     }
 
     private void RegisterClientMessages() {
         var client = CustomNetworkManager.Instance.client;
         if (client == null) { return; }
 
-        client.RegisterHandler(54, OnTakePhotoMessage);
+        client.RegisterHandler(CustomMsgTypes.TakePhotoMessage, OnTakePhotoMessage);
     }
 
     private void OnTakePhotoMessage(NetworkMessage netMsg) {

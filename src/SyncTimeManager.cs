@@ -3,7 +3,7 @@ using UnityEngine.Networking;
 
 public class SyncTimeManager : MonoBehaviour
 {
-    private const short SyncMsgType = 48;
+    private const short SyncMsgType = CustomMsgTypes.Time;
     private float syncedTime;
     private float lastSyncTimeLocal;
     public static SyncTimeManager Instance { get; private set; } 

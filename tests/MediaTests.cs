@@ -74,7 +74,7 @@ public class MediaTests
         Assert.Equal(1, ends);
 
         screen.SendStartOutroVideoMessage();
-        client.Send(62, new RoomVideoStoppedMessage());
+        client.Send(CustomMsgTypes.RoomVideoStopped, new RoomVideoStoppedMessage());
         Run(0.2f);
         Assert.Equal(RoomVideos.OUTRO, got[2].video);
         Assert.Equal(2, ends);

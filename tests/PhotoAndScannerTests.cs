@@ -238,7 +238,7 @@ public class PhotoAndScannerTests
         float fill = 0;
         for (int i = 0; i < photo.TotalParts; i++)
         {
-            CustomNetworkManager.Instance.client.Send(52, photo.GetPart(i));
+            CustomNetworkManager.Instance.client.Send(CustomMsgTypes.PhotoDataMessage, photo.GetPart(i));
             Run(0.05f);
             if (i == photo.TotalParts - 1) break;
             Assert.True(preview.loadingBar.foreground.fillAmount > fill);
