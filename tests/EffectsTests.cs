@@ -11,31 +11,31 @@ public class EffectsTests
     [Fact]
     public void PoppersPopOnEnableAndUnpopAfterPopEndsAtTheReverseEnd()
     {
-        var root = Scene8.Inactive("Panel");
-        var scale = Scene8.Popper(root);
+        var root = TestScene.Inactive("Panel");
+        var scale = TestScene.Popper(root);
         scale.rvEnd = .2f; scale.onEnable = true;
-        var rotation = Scene8.Add<RotationPopper2>("Icon", root);
-        rotation.fwCurve = rotation.rvCurve = Scene8.Linear();
+        var rotation = TestScene.Add<RotationPopper2>("Icon", root);
+        rotation.fwCurve = rotation.rvCurve = TestScene.Linear();
         rotation.fwEnd = rotation.rvStart = new Vector3(0, 0, 90);
         rotation.rvEnd = new Vector3(0, 0, 30); rotation.fwDelay = .2f;
         rotation.fwDuration = rotation.rvDuration = .3f; rotation.onEnable = true;
-        var alpha = Scene8.Add<Image>("Fade", root).gameObject.AddComponent<AlphaPopper2>();
-        alpha.fwCurve = alpha.rvCurve = Scene8.Linear(); alpha.fwEnd = alpha.rvStart = 1f;
+        var alpha = TestScene.Add<Image>("Fade", root).gameObject.AddComponent<AlphaPopper2>();
+        alpha.fwCurve = alpha.rvCurve = TestScene.Linear(); alpha.fwEnd = alpha.rvStart = 1f;
         alpha.rvEnd = .25f; alpha.fwDuration = alpha.rvDuration = .3f; alpha.onEnable = true;
         var image = alpha.GetComponent<Image>();
 
         root.SetActive(true);
         Assert.Equal(0f, root.transform.localScale.x);
-        Scene8.Run(.16f);
+        TestScene.Run(.16f);
         Assert.InRange(root.transform.localScale.x, .4f, .6f);
         Assert.Equal(0f, rotation.transform.localEulerAngles.z, 3);   // still in its delay
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(1f, root.transform.localScale.x);
         Assert.Equal(90f, rotation.transform.localEulerAngles.z, 3);
         Assert.Equal(1f, image.color.a);
 
         root.BroadcastMessage("Unpop");
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(.2f, root.transform.localScale.x, 5);
         Assert.Equal(30f, rotation.transform.localEulerAngles.z, 3);
         Assert.Equal(.25f, image.color.a, 5);
@@ -46,7 +46,7 @@ public class EffectsTests
     {
         var target = new GameObject("Target").transform;
         target.position = new Vector3(10, 0, 0); target.localScale = Vector3.one * 2;
-        var root = Scene8.Inactive("Mover");
+        var root = TestScene.Inactive("Mover");
         var move = root.AddComponent<MoveScript>();
         move.duration = 1f;
         move.SetRecommendedOutBouncy();
@@ -55,9 +55,9 @@ public class EffectsTests
         move.onTransitionEnd.AddListener(() => ended++);
 
         move.SetAndMoveToTarget(target);
-        Scene8.Run(.42f);
+        TestScene.Run(.42f);
         Assert.InRange(root.transform.position.x, 10.2f, 10.3f);  // the bouncy curve's 1.025
-        Scene8.Run(.6f);
+        TestScene.Run(.6f);
         Assert.Equal(new Vector3(10, 0, 0), root.transform.position);
         Assert.Equal(Vector3.one * 2, root.transform.localScale);
         Assert.Equal(1, ended);
@@ -75,9 +75,9 @@ public class EffectsTests
     [Fact]
     public void SwitchScriptPropagatesToItsChildren()
     {
-        var root = Scene8.Inactive("Switch");
+        var root = TestScene.Inactive("Switch");
         var parent = root.AddComponent<SwitchScript>();
-        var child = Scene8.Add<SwitchScript>("Child", root);
+        var child = TestScene.Add<SwitchScript>("Child", root);
         foreach (var s in new[] { parent, child })
         {
             s.dummyState0 = new GameObject("State0"); s.dummyState1 = new GameObject("State1");
@@ -94,22 +94,22 @@ public class EffectsTests
         child.events.onTransitionBackwardEnd.AddListener(() => backwardEnds++);
 
         parent.TransitionForward();
-        Scene8.Run(.26f);
+        TestScene.Run(.26f);
         Assert.InRange(parent.transform.position.x, 1f, 4f);   // under way
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(new Vector3(5, 0, 0), parent.transform.position);
         Assert.Equal(Vector3.one * 3, child.transform.localScale);
         Assert.Equal(1, forwardEnds);
         Assert.Equal(1, forwardStarts);
 
         parent.Switch();
-        Scene8.Run(.6f);
+        TestScene.Run(.6f);
         Assert.Equal(Vector3.zero, parent.transform.position);
         Assert.Equal(1, backwardEnds);
         Assert.False(child.gameObject.activeSelf);   // inactive in state 0
 
         parent.TransitionForward();
-        Scene8.Run(.26f);
+        TestScene.Run(.26f);
         parent.Switch();   // back from half-way, not from the far end
         Host.Frame(.02f);
         Assert.InRange(parent.transform.position.x, 1f, 4f);
@@ -118,28 +118,28 @@ public class EffectsTests
     [Fact]
     public void FollowersTrackTheirSourceEachFrame()
     {
-        var root = Scene8.Inactive("Followers");
+        var root = TestScene.Inactive("Followers");
         var intro = root.AddComponent<ScaleIntro>();
         intro.startScale = Vector3.zero; intro.targetScale = Vector3.one * 2; intro.speed = 10f;
-        var look = Scene8.Add<LookAt>("Eye", root);
+        var look = TestScene.Add<LookAt>("Eye", root);
         look.toLookAt = new GameObject("Target").transform;
         look.toLookAt.position = new Vector3(3, 0, 0);
-        var wheel = Scene8.Add<PositionalRotation>("Wheel", root);
+        var wheel = TestScene.Add<PositionalRotation>("Wheel", root);
         wheel.positionXstart = 1f; wheel.positionXspeed = 10f;
         wheel.transform.localPosition = new Vector3(4, 0, 0);
-        var bar = Scene8.Add<LoadingBar>("Bar", root);
-        bar.foreground = Scene8.Add<Image>("Fill", root); bar.progress = .3f;
+        var bar = TestScene.Add<LoadingBar>("Bar", root);
+        bar.foreground = TestScene.Add<Image>("Fill", root); bar.progress = .3f;
         root.SetActive(true);
         Assert.Equal(Vector3.zero, root.transform.localScale);
 
-        Scene8.Run(1f);
+        TestScene.Run(1f);
         Assert.Equal(2f, root.transform.localScale.y, 3);
         Assert.Equal(1f, look.transform.forward.x, 3);
         Assert.Equal(30f, wheel.transform.localEulerAngles.z, 3);
         Assert.Equal(.3f, bar.foreground.fillAmount);
 
-        var text = Scene8.Add<Text>("Label", root);
-        var transition = new ColorTransition { property = ColorTransition.Property.Text_Color, gradient = new Gradient(), curve = Scene8.Linear() };
+        var text = TestScene.Add<Text>("Label", root);
+        var transition = new ColorTransition { property = ColorTransition.Property.Text_Color, gradient = new Gradient(), curve = TestScene.Linear() };
         transition.gradient.colorKeys = new[] { new GradientColorKey(Color.black, 0f), new GradientColorKey(Color.white, 1f) };
         transition.Setup(text.gameObject);
         transition.Apply(.5f);
@@ -149,31 +149,31 @@ public class EffectsTests
     [Fact]
     public void FlashesFadeAndShakersSettle()
     {
-        var screen = Scene8.Inactive("Flash");
+        var screen = TestScene.Inactive("Flash");
         var image = screen.AddComponent<Image>();
         var flash = screen.AddComponent<Flash>();
         flash.image = image; flash.maxAlpha = 1f; flash.duration = .5f;
         flash.alphaCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(.5f, 1), new Keyframe(1, 0));
         screen.SetActive(true);
         Assert.Equal(0f, image.color.a);
-        Scene8.Run(.6f);
+        TestScene.Run(.6f);
         flash.FlashNow();
-        Scene8.Run(.24f);
+        TestScene.Run(.24f);
         Assert.InRange(image.color.a, .95f, 1f);
-        Scene8.Run(.3f);
+        TestScene.Run(.3f);
         Assert.Equal(0f, image.color.a, 3);
 
-        var prefab = Scene8.Inactive("Spark");
+        var prefab = TestScene.Inactive("Spark");
         var spark = prefab.AddComponent<FlashScript>();
         spark.image = prefab.AddComponent<Image>();
-        spark.alphaEasing = AnimationCurve.Linear(0f, 1f, 1f, 0f); spark.sizeEasing = Scene8.Linear();
+        spark.alphaEasing = AnimationCurve.Linear(0f, 1f, 1f, 0f); spark.sizeEasing = TestScene.Linear();
         spark.size = 1f;
         var clone = Pool.get(prefab).GetComponent<FlashScript>();
         clone.Initialize(Color.red, 2f);
-        Scene8.Run(.2f);
+        TestScene.Run(.2f);
         Assert.Equal(.5f, clone.image.color.a, 3);
         Assert.Equal(3f, clone.transform.localScale.z, 3);   // halfway from 2 to 4
-        Scene8.Run(.22f);
+        TestScene.Run(.22f);
         Assert.False(clone.gameObject.activeSelf);   // put back
 
         var shaken = new GameObject("Shaken").AddComponent<Shaker>();
@@ -184,14 +184,14 @@ public class EffectsTests
         Host.Frame(.02f);
         Assert.True(shaken.transform.localPosition.y > .1f);
         Assert.Equal(Vector3.zero, still.transform.localPosition);
-        Scene8.Run(.5f);
+        TestScene.Run(.5f);
         Assert.Equal(0f, shaken.transform.localPosition.y, 5);
     }
 
     [Fact]
     public void DumpSpawnsUnderItselfALifetimeDestroysAndEmptyDestroysEveryChild()
     {
-        var dump = Scene8.Inactive("Dump");
+        var dump = TestScene.Inactive("Dump");
         dump.transform.position = new Vector3(10, 0, 0);
         dump.AddComponent<Dump>();
         dump.SetActive(true);
@@ -201,9 +201,9 @@ public class EffectsTests
         var rock = Dump.spawn(prefab, .5f);
         Assert.Same(dump.transform, rock.transform.parent);
         Assert.Equal(new Vector3(11, 2, 0), rock.transform.position);
-        Scene8.Run(.46f);
+        TestScene.Run(.46f);
         Assert.True(rock != null);
-        Scene8.Run(.1f);
+        TestScene.Run(.1f);
         Assert.True(rock == null);
 
         Dump.spawn(prefab);
@@ -218,7 +218,7 @@ public class EffectsTests
     [Fact]
     public void AnObjectPutInThePoolComesBackFromGet()
     {
-        var prefab = Scene8.Inactive("Bullet");
+        var prefab = TestScene.Inactive("Bullet");
         var first = Pool.get(prefab);
         Assert.True(first.activeSelf);
         Assert.Same(prefab, first.GetComponent<PoolableObject>().prefab);
@@ -233,18 +233,18 @@ public class EffectsTests
     [Fact]
     public void PartyConfettiReturnsToThePoolAndFlashUIFades()
     {
-        var dump = Scene8.Inactive("Dump");
+        var dump = TestScene.Inactive("Dump");
         dump.AddComponent<Dump>();
         dump.SetActive(true);
-        var confetti = Scene8.Inactive("Confetti");
+        var confetti = TestScene.Inactive("Confetti");
         confetti.AddComponent<ConfettiScript>();
-        var root = Scene8.Inactive("PartyManager");
+        var root = TestScene.Inactive("PartyManager");
         var party = root.AddComponent<PartyManager>();
         party.originalConfetti = confetti.AddComponent<ParticleSystem>();
         party.originalConfetti.duration = .5f; party.flashOffset = new Vector3(0, 1, 0);
-        party.uiFlashContainer = Scene8.Add<Image>("UIFlash", root);
+        party.uiFlashContainer = TestScene.Add<Image>("UIFlash", root);
         var fade = party.uiFlashContainer.gameObject.AddComponent<AlphaPopper2>();
-        fade.rvCurve = Scene8.Linear(); fade.rvStart = 1f;
+        fade.rvCurve = TestScene.Linear(); fade.rvStart = 1f;
         party.uiFlashContainer.gameObject.SetActive(false);
         root.SetActive(true);
 
@@ -253,9 +253,9 @@ public class EffectsTests
         Assert.True(shown.activeSelf);
         Assert.Equal(new Vector3(2, 1, 0), shown.transform.position);
         Assert.Equal(Vector3.one * 2, shown.transform.localScale);
-        Scene8.Run(.46f);
+        TestScene.Run(.46f);
         Assert.True(shown.activeSelf);
-        Scene8.Run(.1f);
+        TestScene.Run(.1f);
         Assert.False(shown.activeSelf);
         PartyManager.Confetti(Vector3.zero);
         Assert.True(shown.activeSelf);
@@ -263,9 +263,9 @@ public class EffectsTests
 
         PartyManager.FlashUI(Color.white, .4f);
         Assert.True(party.uiFlashContainer.gameObject.activeSelf);
-        Scene8.Run(.22f);
+        TestScene.Run(.22f);
         Assert.InRange(party.uiFlashContainer.color.a, .4f, .6f);
-        Scene8.Run(.3f);
+        TestScene.Run(.3f);
         Assert.Equal(0f, party.uiFlashContainer.color.a, 3);
     }
 }

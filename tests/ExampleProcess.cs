@@ -1,4 +1,4 @@
-// Starts the example (the host's part) as a separate process, for jobs that join several roles.
+// Starts the example (the host's part) as a separate process, for tests that join several roles.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

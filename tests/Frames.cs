@@ -1,4 +1,4 @@
-// Frames in real time for tests whose jobs wait on other processes or sockets.
+// Frames in real time for tests that wait on other processes or sockets.
 using System;
 using System.Diagnostics;
 using System.Threading;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Builds objects as a scene load does (inactive, fields set, then activated) and runs frames.
-static class Scene8
+static class TestScene
 {
     public static GameObject Inactive(string name)
     {
@@ -45,18 +45,18 @@ public class UiAndAnimationTests
 
     static Popup BuildPopup()
     {
-        var root = Scene8.Inactive("Popup");
+        var root = TestScene.Inactive("Popup");
         var popup = root.AddComponent<Popup>();
-        Scene8.Popper(root);
-        popup.buttonLeft = Scene8.Add<Button>("ButtonLeft", root);
+        TestScene.Popper(root);
+        popup.buttonLeft = TestScene.Add<Button>("ButtonLeft", root);
         popup.buttonLeftImage = popup.buttonLeft.gameObject.AddComponent<Image>();
-        popup.buttonLeftText = Scene8.Add<Text>("Text", popup.buttonLeft.gameObject);
-        popup.buttonRight = Scene8.Add<Button>("ButtonRight", root);
+        popup.buttonLeftText = TestScene.Add<Text>("Text", popup.buttonLeft.gameObject);
+        popup.buttonRight = TestScene.Add<Button>("ButtonRight", root);
         popup.buttonRightImage = popup.buttonRight.gameObject.AddComponent<Image>();
-        popup.buttonRightText = Scene8.Add<Text>("Text", popup.buttonRight.gameObject);
-        popup.title = Scene8.Add<Text>("Title", root);
-        popup.description = Scene8.Add<Text>("Description", root);
-        popup.inputField = Scene8.Add<InputField>("InputField", root);
+        popup.buttonRightText = TestScene.Add<Text>("Text", popup.buttonRight.gameObject);
+        popup.title = TestScene.Add<Text>("Title", root);
+        popup.description = TestScene.Add<Text>("Description", root);
+        popup.inputField = TestScene.Add<InputField>("InputField", root);
         popup.inputContainer = popup.inputField.gameObject;
         popup.buttonRed = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
         popup.buttonTeal = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
@@ -67,7 +67,7 @@ public class UiAndAnimationTests
 
     static ScannerManager BuildScanner()
     {
-        var root = Scene8.Inactive("ScannerManager");
+        var root = TestScene.Inactive("ScannerManager");
         var scanner = root.AddComponent<ScannerManager>();
         root.SetActive(true);
         return scanner;
@@ -84,7 +84,7 @@ public class UiAndAnimationTests
         Assert.True(popup.buttonRight.gameObject.activeSelf);
         Assert.Equal("Ok", popup.buttonRightText.text);
         Assert.False(popup.inputContainer.activeSelf);
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(1f, popup.transform.localScale.x);
 
         popup.inputField.text = "old";
@@ -102,13 +102,13 @@ public class UiAndAnimationTests
 
         popup.ButtonPressRight();
         Assert.Equal(1, yes);
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(0f, popup.transform.localScale.x);
 
         popup.ShowPopup("Zeker?", "").SetMainButton("Ja", () => popup.ShowPopup("Verstuurd", ""), Popup.ButtonStyle.POSITIVE);
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         popup.ButtonPressRight();   // its action shows a follow-up popup
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal("Verstuurd", popup.title.text);
         Assert.Equal(1f, popup.transform.localScale.x);
     }
@@ -117,20 +117,20 @@ public class UiAndAnimationTests
     public void ScannerToggleWithinItsDelayDoesNothingAndShortcutsNeedTheModifier()
     {
         var scanner = BuildScanner();
-        var chat = Scene8.Popper(new GameObject("Chat"));
+        var chat = TestScene.Popper(new GameObject("Chat"));
         scanner.chatScreenObjects.Add(chat.gameObject);
         Host.Frame(.02f);
 
         scanner.ToggleChat();
         Assert.True(scanner.chatOpened);
-        Scene8.Run(.5f);
+        TestScene.Run(.5f);
         scanner.ToggleChat();               // within its second: ignored
         Assert.True(scanner.chatOpened);
         Assert.Equal(1f, chat.transform.localScale.x);
-        Scene8.Run(.6f);
+        TestScene.Run(.6f);
         scanner.ToggleChat();
         Assert.False(scanner.chatOpened);
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(0f, chat.transform.localScale.x);
 
         Host.PressKeys(KeyCode.P);          // no modifier held
@@ -147,7 +147,7 @@ public class UiAndAnimationTests
     {
         var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ui-" + System.Guid.NewGuid().ToString("N"));
         Scenes.Build(Settings.Parse(new[] { "client", "--port", "17880", "--discovery-port", "47880", "--data", data }));
-        Scene8.Run(.1f);
+        TestScene.Run(.1f);
         var bullets = BulletManager.Get();
         var bullet = bullets.bullet;
         var popup = Scenes.Find("Popup").GetComponent<Popup>();
@@ -159,24 +159,24 @@ public class UiAndAnimationTests
         Assert.Equal("", Scenes.Execute("click AdviceButton"));
         Assert.Same(Scenes.Find("AdviceButton").transform, bullet.parent);
         Assert.Equal(Vector3.zero, bullet.position);
-        Scene8.Run(.26f);
+        TestScene.Run(.26f);
         Assert.Equal("", popup.title.text);
-        Scene8.Run(.1f);
+        TestScene.Run(.1f);
         Assert.Equal("Vraag advies", popup.title.text);
         Assert.True(popup.buttonLeft.gameObject.activeSelf);
         Assert.True(popup.inputContainer.activeSelf);
-        Scene8.Run(.7f);
+        TestScene.Run(.7f);
         Assert.Same(bullets.transform, bullet.parent);
 
         var cancel = new GameObject("Cancel");
         cancel.AddComponent<ActionButton>().actionOnClick = ButtonAction.PopupButtonLeft;
         EventSystem.current.SetSelectedGameObject(cancel);
         bullets.OnButtonHit();
-        Scene8.Run(.8f);
+        TestScene.Run(.8f);
         Assert.Equal(0f, popup.GetComponent<Image>().color.a);
 
         Scenes.Execute("click ChatButton");
-        Scene8.Run(.36f);
+        TestScene.Run(.36f);
         Assert.True(ScannerManager.Get().chatOpened);
     }
 
@@ -184,27 +184,27 @@ public class UiAndAnimationTests
     public void ClientCameraModeVibratesAndPopsASecondLaterAndAQuickUndockWins()
     {
         new GameObject("EffectsManager").AddComponent<EffectsManager>();
-        var root = Scene8.Inactive("ClientCameraMode");
+        var root = TestScene.Inactive("ClientCameraMode");
         var mode = root.AddComponent<ClientCameraMode>();
-        var view = Scene8.Popper(new GameObject("View"));
+        var view = TestScene.Popper(new GameObject("View"));
         view.transform.SetParent(root.transform);
         view.transform.localScale = Vector3.zero;
         root.SetActive(true);
 
         mode.OnCameraDocking();
-        Scene8.Run(.9f);
+        TestScene.Run(.9f);
         Assert.Empty(StandInPhone.VibratorLog);
-        Scene8.Run(.6f);
+        TestScene.Run(.6f);
         Assert.Equal(new[] { "vibrate(100)" }, StandInPhone.VibratorLog);
         Assert.Equal(1f, view.transform.localScale.x);
 
         mode.OnCameraDocking();
-        Scene8.Run(.5f);
+        TestScene.Run(.5f);
         mode.OnCameraUndocking();
-        Scene8.Run(.7f);                    // the dock's second has passed: nothing
+        TestScene.Run(.7f);                    // the dock's second has passed: nothing
         Assert.Single(StandInPhone.VibratorLog);
         Assert.Equal(1f, view.transform.localScale.x);
-        Scene8.Run(.8f);
+        TestScene.Run(.8f);
         Assert.Equal(2, StandInPhone.VibratorLog.Count);
         Assert.Equal(0f, view.transform.localScale.x);
     }
@@ -216,14 +216,14 @@ public class UiAndAnimationTests
         new GameObject("CustomNetworkManager").AddComponent<CustomNetworkManager>();
         new GameObject("NetworkMessageManager").AddComponent<NetworkMessageManager>();
         var room = new GameObject("EscapeRoomManager").AddComponent<EscapeRoomManager>();
-        var root = Scene8.Inactive("ServerCameraMode");
+        var root = TestScene.Inactive("ServerCameraMode");
         var mode = root.AddComponent<ServerCameraMode>();
-        var view = Scene8.Popper(new GameObject("View"));
+        var view = TestScene.Popper(new GameObject("View"));
         view.transform.SetParent(root.transform);
         root.SetActive(true);
 
         mode.OnCameraDocking();
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.True(mode.IsDocked());
         Assert.Equal(1f, view.transform.localScale.x);
         mode.OnCameraUndocking();
@@ -231,7 +231,7 @@ public class UiAndAnimationTests
         mode.OnCameraDocking();
         room.SendResetEscapeRoomMessage();
         Assert.False(mode.IsDocked());
-        Scene8.Run(.4f);
+        TestScene.Run(.4f);
         Assert.Equal(0f, view.transform.localScale.x);
     }
 }
