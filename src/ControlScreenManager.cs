@@ -1,7 +1,8 @@
 /*
- * Lets the server start the intro or outro video, or stop playback, on all clients through message
- * id 57. It tracks locally whether a video is playing, so onVideoStart and onVideoEnd fire only on
- * a change. A message with id 62 from any client ends playback the same way as a local stop.
+ * Lets the server start the intro or outro video, or stop playback, on all clients through the
+ * RoomVideoPlay message. It tracks locally whether a video is playing, so onVideoStart and onVideoEnd
+ * fire only on a change. A RoomVideoStopped message from any client ends playback the same way as a
+ * local stop.
  */
 using UnityEngine.Events;
 using UnityEngine.Networking;

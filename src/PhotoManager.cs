@@ -428,7 +428,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
         if (client == null) { throw new NetworkConnectionException("Can't send the photo, no connection"); }
 
         var rawData = lastPicture.EncodeToJPG(95);
-        var photoData = new PhotoData(rawData, 1024);
+        var photoData = new PhotoData(rawData, PhotoDataMessage.DATA_SIZE);
 
         while (!currentlySendingPhotoUuid.IsNullOrEmpty() &&
                currentlySendingPhotoUuid != photoData.UUID) { yield return null; }
@@ -463,7 +463,7 @@ public class PhotoManager : SingletonBehaviour<PhotoManager>, IEscapeRoomCore {
                 Debug.LogWarning("Ignoring photo " + msg.uuid + " with invalid size " + msg.totalBytes);
                 return;
             }
-            matchingData = new PhotoData(msg.uuid, 1024, msg.totalBytes);
+            matchingData = new PhotoData(msg.uuid, PhotoDataMessage.DATA_SIZE, msg.totalBytes);
             transferedPhotos.Add(matchingData);
         }
         else if (matchingData.Complete) {

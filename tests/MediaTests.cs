@@ -60,7 +60,7 @@ public class MediaTests
         screen.onVideoStart.AddListener(() => starts++);
         screen.onVideoEnd.AddListener(() => ends++);
         var got = new List<RoomVideoPlayMessage>();
-        var client = Listen(0, 57, got);
+        var client = Listen(0, CustomMsgTypes.RoomVideoPlay, got);
 
         screen.SendStartIntroVideoMessage();
         Run(0.2f);
