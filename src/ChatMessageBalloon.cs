@@ -17,7 +17,7 @@ public class ChatMessageBalloon : MonoBehaviour {
 		}
 
 		if (messageSound != null) {
-			SFXManager.Play(messageSound, 1f, 0f, (ISFXListener)null, false);
+			SFXManager.Play(messageSound, 1f, 0f, null, false);
 		}
 	}
 

@@ -42,14 +42,14 @@ public class PositionerConstraint : MonoBehaviour {
 		this.expectedForwardDirection = objectToPosition.TransformDirection(V3.down).normalized;
 		triangles.Clear();
 		foreach (PositionerConstraint constraint in constraints) {
-			TriangleListWrapper newDict = new TriangleListWrapper();
-			triangles.Add(newDict);
+			TriangleListWrapper newRow = new TriangleListWrapper();
+			triangles.Add(newRow);
 			foreach (PositionerConstraint constraint2 in constraints) {
 				if ((constraint == this) || (constraint2 == this) || (constraint2 == constraint)) {
-					newDict.Add(null);
+					newRow.Add(null);
 					continue;
 				}
-				newDict.Add(this.MakeTriangle(constraint, constraint2));
+				newRow.Add(this.MakeTriangle(constraint, constraint2));
 			}
 		}
 	}

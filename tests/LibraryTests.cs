@@ -79,7 +79,7 @@ public class LibraryTests
         var kept = item;
         ObjectPool<Pooled>.Put(ref item);
         Assert.Null(item);
-        ObjectPool<Pooled>.Put((Pooled) null);
+        ObjectPool<Pooled>.Put(null);
         Assert.Same(kept, ObjectPool<Pooled>.Get());
 
         var cleared = new List<Pooled>();
