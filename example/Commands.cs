@@ -81,7 +81,7 @@ public static partial class Scenes
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    // The object's active state, its components' public fields, and what its UI and its children's shows.
+    // The object's active state, its components' public fields, and what its UI and its children's UI show.
     static string Show(GameObject go)
     {
         var text = new StringBuilder(go.name + State(go) + "\n");

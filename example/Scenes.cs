@@ -444,7 +444,7 @@ public static partial class Scenes
 
     static Sprite Blank(string name)
     {
-        var sprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
     }

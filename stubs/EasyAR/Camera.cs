@@ -1,6 +1,6 @@
 // Stand-in for the EasyAR SDK's camera (no camera here): CameraDeviceBaseBehaviour with its torch,
 // ARCameraBaseBehaviour raising FrameUpdate each frame while a camera device captures, Frame, Image
-// and Vector2I. The frame's pixels and the supported sizes are static settings a host or test sets.
+// and Vector2I. The frame's pixels are static settings a host or test sets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +46,7 @@ namespace EasyAR
 
     public class CameraDeviceBaseBehaviour : MonoBehaviour
     {
-        // The sizes the phone's camera supports; a host or test sets them.
+        // The sizes the phone's camera supports.
         public static Vector2I[] StandInSupportedSizes;
         // Whether the torch is lit.
         public static bool TorchOn { get; private set; }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's textures (the engine and its GPU are not available here): Texture, Texture2D,
-// RenderTexture and WebCamTexture keep their pixels in memory, row 0 at the bottom as in Unity.
+// RenderTexture and WebCamTexture; Texture2D and RenderTexture keep their pixels in memory, row 0 at
+// the bottom as in Unity.
 // Texture2D.EncodeToJPG hands on to the StbImageWriteSharp package, Texture2D.LoadImage to StbImageSharp.
 using System;
 using System.IO;
@@ -141,7 +142,7 @@ namespace UnityEngine
         }
     }
 
-    // A stand-in webcam: it plays a blank picture at the resolution that the host sets.
+    // A stand-in webcam: it plays a blank picture at the resolution DefaultWidth x DefaultHeight.
     public class WebCamTexture : Texture
     {
         public static int DefaultWidth = 640, DefaultHeight = 480;
