@@ -14,7 +14,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double now, unscaledNow; // kept in double so that sums of frame times stay exact enough
+        internal static double now; // kept in double so that sums of frame times stay exact enough
 
         public static float time { get { return (float)now; } }
         public static float deltaTime { get; private set; }
@@ -26,13 +26,12 @@ namespace UnityEngine
         {
             deltaTime = dt * timeScale;
             now += deltaTime;
-            unscaledNow += dt;
             frameCount++;
         }
 
         internal static void Reset()
         {
-            now = unscaledNow = 0;
+            now = 0;
             deltaTime = 0f;
             scale = 1f;
             frameCount = 0;

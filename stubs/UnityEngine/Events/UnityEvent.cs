@@ -28,7 +28,6 @@ namespace UnityEngine.Events
         }
 
         protected void AddCall(Delegate call) { if (call != null) calls.Add(new Call { target = call.Target as Object, method = call }); }
-        protected void RemoveCall(Delegate call) { calls.RemoveAll(c => Bound(c).Equals(call)); }
         // A snapshot, so listeners added or removed during Invoke take effect from the next one;
         // as in Unity, a call on a destroyed object is skipped.
         protected Delegate[] Calls() { return calls.Where(c => ReferenceEquals(c.target, null) || c.target != null).Select(Bound).ToArray(); }

@@ -10,7 +10,6 @@ namespace UnityEngine.Networking
     public class NetworkClient
     {
         public static List<NetworkClient> allClients = new List<NetworkClient>();
-        public static bool active { get { return allClients.Count > 0; } }
 
         readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
         internal NetworkManager manager;
